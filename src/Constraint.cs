@@ -1,0 +1,22 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace NationalInstruments.PackageBuilder.Engine {
+	public enum Constraint {
+		/// <summary>
+		/// NotSet is 0, so the default value means any version. Each Name is the operator symbol
+		/// shown to the user.
+		/// </summary>
+		[Display(Name = @"Any Version", Description = "Any Version")]
+		NotSet,
+		[Display(Name = @">", Description = "Strictly Later")]
+		StrictlyLater,
+		[Display(Name = @">=", Description = "Later or Equal")]
+		LaterOrEqual,
+		[Display(Name = @"=", Description = "Equal")]
+		Equal,
+		[Display(Name = @"<=", Description = "Earlier or Equal")]
+		EarlierOrEqual,
+		[Display(Name = @"<", Description = "Strictly Earlier")]
+		StrictlyEarlier,
+	}
+}

@@ -1,0 +1,12 @@
+namespace NationalInstruments.PackageBuilder.Engine.Models
+{
+    /// <summary>
+    /// Version field that IPackage.IncrementVersion advances.
+    /// </summary>
+    public enum AutoIncrementVersionNumber
+    {
+        None,
+        Update,
+        Build
+    }
+}

@@ -1,0 +1,24 @@
+namespace NationalInstruments.PackageBuilder.Engine
+{
+    /// <summary>
+    /// Gives past-tense display text for an operation result.
+    /// </summary>
+    public static class OperationResultConverter
+    {
+        public static string GetResult(OperationResult status)
+        {
+            switch (status)
+            {
+                case OperationResult.Canceled:
+                    return "Canceled";
+                case OperationResult.Failure:
+                    return "Failed";
+                case OperationResult.Success:
+                    return "Succeeded";
+                // Any other result value gives an empty string.
+                default:
+                    return string.Empty;
+            }
+        }
+    }
+}

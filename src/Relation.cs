@@ -1,0 +1,12 @@
+namespace NationalInstruments.PackageBuilder.Engine
+{
+    /// <summary>
+    /// Debian-style strengths, strongest first; Recommends and Suggests are optional.
+    /// </summary>
+    public enum Relation
+    {
+        Depends,
+        Recommends,
+        Suggests
+    }
+}
