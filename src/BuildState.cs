@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using NationalInstruments.PackageBuilder.Engine.Models;
-using NationalInstruments.PackageBuilder.Logging;
 
 namespace NationalInstruments.PackageBuilder.Engine
 {
@@ -20,11 +19,11 @@ namespace NationalInstruments.PackageBuilder.Engine
         private int _failures = default(int);
         private int _canceled = default(int);
         private readonly List<LogEntryPayload> _summary = default(List<LogEntryPayload>);
-        private readonly Logging.ILogger _logger = default(global::NationalInstruments.PackageBuilder.Logging.ILogger);
-        private readonly ManagementUtilities.IDirectoryManager _directoryManager = default(global::NationalInstruments.PackageBuilder.ManagementUtilities.IDirectoryManager);
+        private readonly ILogger _logger;
+        private readonly IDirectoryManager _directoryManager;
         private readonly IPluginManager _pluginManager = default(global::NationalInstruments.PackageBuilder.Engine.IPluginManager);
 
-        public BuildState(Logging.ILogger logger, ManagementUtilities.IDirectoryManager directoryManager, IPluginManager pluginManager)
+        public BuildState(ILogger logger, IDirectoryManager directoryManager, IPluginManager pluginManager)
         {
             _logger = logger;
             _directoryManager = directoryManager;

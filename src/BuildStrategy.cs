@@ -1,8 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using NationalInstruments.PackageBuilder.Engine.Models;
-using NationalInstruments.PackageBuilder.Logging;
-using NationalInstruments.PackageBuilder.ManagementUtilities;
 
 namespace NationalInstruments.PackageBuilder.Engine
 {
@@ -125,7 +123,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 {
                     // Only the inner exception is passed on, and it may be null when the IO error
                     // had none; the outer message is given as context.
-                    Logger.LogUserMessageForException(MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory, Operation.Clean, Duration.Stateful, ex.InnerException, context: ex.Message);
+                    Logger.LogUserMessageForException(MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory, Operation.Clean, Duration.Stateful, ex.InnerException, logMessageParameters: new object[] { ex.Message });
                     throw new HandledException($"Break build: {MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory.Message}", ex);
                 }
             }, token);

@@ -3,7 +3,6 @@ using System.Linq;
 using NationalInstruments.PackageBuilder.Engine.Models;
 using System.Threading;
 using System;
-using NationalInstruments.ErrorCodes;
 
 namespace NationalInstruments.PackageBuilder.Engine
 {

@@ -1,8 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using NationalInstruments.PackageBuilder.Engine.Models;
-using NationalInstruments.PackageBuilder.Logging;
-using NationalInstruments.PackageBuilder.ManagementUtilities;
 
 namespace NationalInstruments.PackageBuilder.Engine
 {
@@ -68,7 +66,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 catch (System.Exception ex) when (ExceptionFilter.IO(ex))
                 {
                     Logger.LogUserMessageForException(MessageMetadata.UnableToDeleteDirectory,
-                    Operation.Clean, Duration.Stateful, ex, context: new object[] { procStageDirFullPath });
+                    Operation.Clean, Duration.Stateful, ex, logMessageParameters: new object[] { procStageDirFullPath });
                     throw new HandledException($"Break build: {MessageMetadata.UnableToDeleteDirectory.Message}", ex);
                 }
             }, token);

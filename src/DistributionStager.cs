@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using NationalInstruments.PackageBuilder.Engine.Models;
-using NationalInstruments.PackageBuilder.Logging;
-using NationalInstruments.PackageBuilder.ManagementUtilities;
 
 namespace NationalInstruments.PackageBuilder.Engine
 {
@@ -81,8 +79,8 @@ namespace NationalInstruments.PackageBuilder.Engine
                     MessageMetadata.CannotCreatePackageStagingDirectory,
                     Operation.Stage,
                     Duration.Stateful,
-                    target: distribution.Name,
-                    context: new object[] { stagingDataDirectory });
+                    source: distribution.Name,
+                    logMessageParameters: new object[] { stagingDataDirectory });
 
                 // A missing staging directory stops the build here, before any item is copied.
                 throw new HandledException($"Break build: {MessageMetadata.CannotCreatePackageStagingDirectory.Message}", ex);
@@ -114,8 +112,8 @@ namespace NationalInstruments.PackageBuilder.Engine
                     MessageMetadata.CannotChangeFileAttribute,
                     Operation.Stage,
                     Duration.Stateful,
-                      target: distribution.Name,
-                    context: new object[] { destinationPath });
+                      source: distribution.Name,
+                    logMessageParameters: new object[] { destinationPath });
 
                 throw new HandledException($"Break build: {MessageMetadata.CannotChangeFileAttribute.Message}", ex);
             }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using AutoMapper;
+using AutoMapper.Internal;
 using NationalInstruments.PackageBuilder.Engine.Models;
 using NationalInstruments.PackageBuilder.Engine.Models.Dtos;
 using NationalInstruments.PackageBuilder.ErrorCodes;
@@ -35,7 +36,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             // eg, Package.PackageFeed gets the Feed.Packages which gets the package, which gets the PackageFeed and all the way down
             ShouldMapProperty = propertyInfo => true;
             // this mess ensures we don't end up with a new PackagingError when we take a copy of the original package
-            ForAllMaps((tm, me) =>
+            this.Internal().ForAllMaps((tm, me) =>
             {
                 // PreserveReferences makes an object reached twice in the graph map to one
                 // destination instance, which also stops the Package to Feed to Package cycle from
@@ -133,7 +134,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             // ConvertUsing replaces member mapping for this pair entirely, so nothing else
             // configured on it would take effect.
             CreateMap<ICustomConfigurationOptionValue, CustomConfigurationOptionValueDto>()
-                .ConvertUsing(value => {
+                .ConvertUsing((value, _) => {
                         // The plugin manager alone knows how to serialise a custom option value;
                         // both a failed conversion and a successful conversion that yields null
                         // throw, so nothing null is ever written out for a custom option.
@@ -161,7 +162,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             //
             CreateMap<IFeed, FeedDto>()
                 .ForMember(dto => dto.Uri, 
-                    m => m.ResolveUsing((model, dto, destDto, context) =>
+                    m => m.MapFrom((model, dto, destDto, context) =>
                     {
                         // Feed URIs are kept as output directories on the model, so the saved Uri
                         // follows the same relative path rule as distributions.
@@ -189,7 +190,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                     .ForMember(lf => lf.Name, mc => mc.Ignore())
                     .ForMember(lf => lf.Products, m => m.Ignore())
                     .ForMember(model => model.OutputDirectory, 
-                        m => m.ResolveUsing((dto, model, destDto, context) =>
+                        m => m.MapFrom((dto, model, destDto, context) =>
                         {
                             // Loading reverses the save step: the Uri holds a path relative to the
                             // project folder, and it becomes the model's absolute OutputDirectory.
@@ -212,7 +213,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 .ReverseMap()
                     .ForMember(pi => pi.Products, m => m.Ignore())
                     .ForMember(model => model.OutputDirectory,
-                        m => m.ResolveUsing((dto, model, destDto, context) =>
+                        m => m.MapFrom((dto, model, destDto, context) =>
                         {
                             // Same reversal as for local feeds; the installer's Uri is its output
                             // directory.
@@ -234,7 +235,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             //
             CreateMap<IOnDiskInstallerProduct, OnDiskInstallerProductDto>()
                 .ForMember(model => model.Path,
-                    m => m.ResolveUsing((model, dto, destDto, context) => PathExtensions.MakeRelativePathTo(context.Items["SaveLocation"] as string, model.Path))
+                    m => m.MapFrom((model, dto, destDto, context) => PathExtensions.MakeRelativePathTo(context.Items["SaveLocation"] as string, model.Path))
                 )
                 .ReverseMap()
                 .ConstructUsing((dto, context) =>
@@ -270,7 +271,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                     .ForMember(sd => sd.DistributionItems, m => m.Ignore())
                     .ForMember(sd => sd.PluginConfigurationOptions, m => m.Ignore())
                     .ForMember(model => model.OutputDirectory,
-                        m => m.ResolveUsing((dto, model, destDto, context) =>
+                        m => m.MapFrom((dto, model, destDto, context) =>
                         {
                             // Source distributions inherit the save side from the Distribution map
                             // through Include, so only the load side is declared here.
@@ -284,7 +285,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             //
             CreateMap<IDistribution, DistributionDto>()
                 .ForMember(dto => dto.OutputDirectory, 
-                    m =>  m.ResolveUsing((model, dto, destDto, context) =>
+                    m =>  m.MapFrom((model, dto, destDto, context) =>
                     {
                         // Covers packages and source distributions through the Includes below, so
                         // their output directories are saved relative to the project.
@@ -300,7 +301,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             //
             CreateMap<IPackage, PackageDto>()
                 .ForMember(dto => dto.DisplayVersion,
-                    m => m.ResolveUsing((model, dto, destDto, context) => model.GetActualDisplayVersion())
+                    m => m.MapFrom((model, dto, destDto, context) => model.GetActualDisplayVersion())
                 )
                 .ReverseMap()
                 .ForMember(p => p.CustomExecutes, m => m.Ignore())
@@ -309,10 +310,10 @@ namespace NationalInstruments.PackageBuilder.Engine
                 .ForMember(p => p.PackageRelationships, m => m.Ignore())
                 .ForMember(p => p.IsUtility, m => m.Ignore())
                 .ForMember(p => p.Section,
-                    m => m.ResolveUsing((dto, model, destDto, context) => dto.Section ?? Package.DefaultSectionValue)
+                    m => m.MapFrom((dto, model, destDto, context) => dto.Section ?? Package.DefaultSectionValue)
                 )
                 .ForMember(model => model.OutputDirectory,
-                    m => m.ResolveUsing((dto, model, destDto, context) =>
+                    m => m.MapFrom((dto, model, destDto, context) =>
                     {
                         // Package output directories are restored the same way as source
                         // distributions, keeping saving and loading symmetric.

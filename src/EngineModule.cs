@@ -31,7 +31,6 @@ namespace NationalInstruments.PackageBuilder.Engine
             
             builder.RegisterType<PackageRelationship>().As<IPackageRelationship>();
             builder.RegisterType<Package>().As<IPackage>();
-            builder.RegisterType<Product>().As<IProduct>();
             builder.RegisterType<LocalFeedProduct>().As<ILocalFeedProduct>();            
             builder.RegisterType<BuildStatus>().As<IBuildStatus>();
             builder.RegisterType<InstructionsFile>().As<IInstructionsFile>();
@@ -115,7 +114,6 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             builder.RegisterType<ConfigurationOption>().As<IConfigurationOption>();
             builder.RegisterType<ConfigurationOptionDefinition>().As<IConfigurationOptionDefinition>();
-            builder.RegisterType<ConfigurationOptionValue>().As<IConfigurationOptionValue>();
             builder.RegisterType<BooleanConfigurationOptionValue>().As<IBooleanConfigurationOptionValue>();
             builder.RegisterType<StringConfigurationOptionValue>().As<IStringConfigurationOptionValue>();
             builder.RegisterType<PathConfigurationOptionValue>().As<IPathConfigurationOptionValue>();
@@ -156,6 +154,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             // Property injection with circular dependencies allowed lets the plugin manager
             // reference services that themselves depend on it. Those properties are only filled in
             // after construction, so they are not available inside its constructor.
+            builder.RegisterType<PluginCompositionContainer>().As<IPluginCompositionContainer>().SingleInstance();
             builder.RegisterType<PluginManager>().As<IPluginManager>().SingleInstance().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies);
 
             builder.RegisterType<ProcessingStager>().As<IProcessingStager>().SingleInstance();
@@ -165,6 +164,9 @@ namespace NationalInstruments.PackageBuilder.Engine
             builder.RegisterType<DistributionStager>().As<IDistributionStager>().SingleInstance();
 
             builder.RegisterType<TargetRootDirectoryMapper>().As<ITargetRootDirectoryMapper>().SingleInstance();
+            builder.RegisterType<ArchitectureSwapper>().As<IArchitectureSwapper>();
+            builder.RegisterType<Swap64ToAnyStrategy>().As<ISwap64ToAnyStrategy>();
+            builder.RegisterType<SwapAnyTo64Strategy>().As<ISwapAnyTo64Strategy>();
 
             builder.RegisterType<SourceRootDirectoryMapper>().As<ISourceRootDirectoryMapper>().SingleInstance();
 
@@ -185,7 +187,6 @@ namespace NationalInstruments.PackageBuilder.Engine
             builder.RegisterType<ProtectedDirectoryInfo>().As<IProtectedDirectoryInfo>().SingleInstance();
 
             builder.RegisterType<BuildStrategySelector>().As<IBuildStrategySelector>().SingleInstance();
-            builder.RegisterType<PackageBuildStrategy>().As<IPackageBuildStrategy>().SingleInstance();
             builder.RegisterType<PackageBuildStrategy>().As<IPackageBuildStrategy>().SingleInstance();
             builder.RegisterType<DistributionGroupBuildStrategy>().As<IDistributionGroupBuildStrategy>().SingleInstance();
             builder.RegisterType<SourceDistributionBuildStrategy>().As<ISourceDistributionBuildStrategy>().SingleInstance();
@@ -234,6 +235,8 @@ namespace NationalInstruments.PackageBuilder.Engine
             builder.RegisterType<PackageManagerWrapper<IPackage, IFeed>>().As<IPackageManagerWrapper<IPackage, IFeed>>().SingleInstance();
 
             builder.RegisterType<PackagesCache>().As<IPackagesCache>().SingleInstance();
+            builder.Register<PackagesCache.GetInstalledPackages>(c => c.Resolve<IPackageManagerWrapper<IPackage, IFeed>>().GetInstalledPackagesAsync);
+            builder.Register<PackagesCache.GetAvailablePackages>(c => c.Resolve<IPackageManagerWrapper<IPackage, IFeed>>().GetAvailablePackagesAsync);
             builder.RegisterType<DiscoveryService>().As<IDiscoveryService>();
             builder.RegisterType<PropertyValidator>().As<IPropertyValidator>();
             builder.RegisterType<SolutionAggregateService>().As<ISolutionAggregateService>();

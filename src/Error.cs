@@ -1,3 +1,5 @@
+using NationalInstruments.PackageBuilder.Engine.Models;
+
 namespace NationalInstruments.PackageBuilder.Engine
 {
     /// <summary>

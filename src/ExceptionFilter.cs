@@ -22,7 +22,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                                                   ex is RegexMatchTimeoutException;
 
         public static bool Registry(Exception ex) => ex is ArgumentException || ex is SecurityException ||
-                                                     ex is ObjectDisposedException ||
+                                                     ex is ObjectDisposedException || ex is PlatformNotSupportedException ||
                                                      ex is UnauthorizedAccessException || ex is IOException;
 
         /// <summary>

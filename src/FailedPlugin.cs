@@ -161,7 +161,7 @@ namespace NationalInstruments.PackageBuilder.Engine
       // The user-facing message names the product, and the original initialization exception is
       // kept as the inner exception so its details stay in the log.
       var exceptionWithUserMessage = new Exception(MessageMetadata.ProductSupportFailed.Message.FormatUserText(ProductName), Exception);
-      _logger.LogUserMessageForException(MessageMetadata.PluginDiscoverForFileFailed, Operation.Discover, Duration.Stateful, exceptionWithUserMessage, null, path);
+      _logger.LogUserMessageForException(MessageMetadata.PluginDiscoverForFileFailed, Operation.Discover, Duration.Stateful, exceptionWithUserMessage, null, new object[] { path });
       // A null result means no source item is created for this file.
       dependencies = null;
     }

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using NationalInstruments.PackageBuilder.Engine.Models;
-using NationalInstruments.PackageBuilder.Logging;
-using NationalInstruments.PackageBuilder.ManagementUtilities;
 
 namespace NationalInstruments.PackageBuilder.Engine
 {
@@ -92,7 +90,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 }
                 catch (System.Exception ex) when (ExceptionFilter.IO(ex))
                 {
-                    Logger.LogUserMessageForException(MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory, Operation.Clean, Duration.Stateful, ex.InnerException, context: ex.Message);
+                    Logger.LogUserMessageForException(MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory, Operation.Clean, Duration.Stateful, ex.InnerException, logMessageParameters: new object[] { ex.Message });
                     throw new HandledException($"Break build: {MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory.Message}", ex);
                 }
             }, token);

@@ -1,3 +1,4 @@
+using NationalInstruments.PackageBuilder.Engine.Models;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -24,5 +25,33 @@ namespace NationalInstruments.PackageBuilder.Engine
         Task CleanAsync(T model, CancellationToken token);
 
         Task AnalyzeAsync(T model, CancellationToken token);
+    }
+
+    public interface IDistributionBuildStrategy<in T> : IBuildStrategy<T> where T : IDistribution
+    {
+    }
+
+    public interface IFeedBuildStrategy<in T> : IBuildStrategy<T> where T : IFeed
+    {
+    }
+
+    public interface IPackageBuildStrategy : IDistributionBuildStrategy<IPackage>
+    {
+    }
+
+    public interface ISourceDistributionBuildStrategy : IDistributionBuildStrategy<ISourceDistribution>
+    {
+    }
+
+    public interface IDistributionGroupBuildStrategy : IBuildStrategy<IDistributionGroup>
+    {
+    }
+
+    public interface ILocalFeedBuildStrategy : IFeedBuildStrategy<ILocalFeed>
+    {
+    }
+
+    public interface IPackageInstallerBuildStrategy : IFeedBuildStrategy<IPackageInstaller>
+    {
     }
 }

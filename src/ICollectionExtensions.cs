@@ -9,7 +9,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// Items are added one at a time with no rollback, so an Add that throws partway leaves the
         /// earlier items in the collection.
         /// </summary>
-        public static void AddRange<T>(this ICollection<T> @this, IEnumerable<T> collection)
+        public static void AddRange<T>(ICollection<T> @this, IEnumerable<T> collection)
         {
             // A null source is rejected before anything is added.
             if (collection == null) throw new ArgumentNullException(nameof(collection));

@@ -13,6 +13,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <summary>
         /// Result of actual cast of the deserialization result.
         /// It has to be a share pointer to avoid crazy copy constructor implementation.
+        /// T is covariant, so a result of a derived type can be used where a base type is expected.
         /// </summary>
         T Result { get; }
 

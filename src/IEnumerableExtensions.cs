@@ -28,7 +28,7 @@ namespace NationalInstruments.PackageBuilder.Engine
     {
         /// <summary>
         /// One exception is rethrown as-is; several are wrapped and flattened; an empty sequence
-        /// throws nothing.
+        /// throws nothing. The source is enumerated once.
         /// </summary>
         public static void ThrowIfAnyExceptions(this IEnumerable<Exception> exceptions)
         {
@@ -46,6 +46,8 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         /// <summary>
         /// Gets unique nodes in a tree using breadth-first search.
+        /// Breadth-first and lazy. Roots come first in their given order, and each node is yielded
+        /// once under T's default equality, so cycles end. A null child list counts as no children.
         /// </summary>
         public static IEnumerable<T> GetUniqueTreeNodes<T>(this IEnumerable<T> roots, Func<T, IEnumerable<T>> childSelector)
         {
@@ -74,6 +76,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <summary>
         /// Returns the first element of the traversed tree that matches a predicate,
         /// using breadth-first search, or a default value if no element is found.
+        /// Laziness means the walk stops at the first match in breadth-first order.
         /// </summary>
         public static T FirstOrDefaultInTree<T>(this IEnumerable<T> roots, Func<T, IEnumerable<T>> childSelector, Predicate<T> predicate)
         {
@@ -82,6 +85,8 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         /// <summary>
         /// Counts the maximum depth of a traversed node tree.
+        /// Walks level by level. A node already seen is not queued again, so cycles end. Unlike
+        /// GetUniqueTreeNodes, childSelector must not return null here.
         /// </summary>
         public static int GetTreeHeight<T>(this IEnumerable<T> roots, Func<T, IEnumerable<T>> childSelector)
         {

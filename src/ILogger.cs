@@ -82,7 +82,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <param name="errorCode">The user-defined error code to associate with the log entry.</param>
         /// <param name="source">The entry's source.</param>
         /// <param name="logDetails">Used for displaying hierarchical LogDetails information for each LogEntry</param>
-        void Info(string logText, Operation operation, Duration duration, int errorCode = 0, string source = null, ILogDetails logDetails = null);
+        void Info(string logText, Operation operation = Operation.None, Duration duration = Duration.Transient, int errorCode = 0, string source = null, ILogDetails logDetails = null);
 
         /// <summary>
         /// Logs an informational log entry.

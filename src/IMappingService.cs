@@ -1,3 +1,5 @@
+using NationalInstruments.PackageBuilder.Engine.Models;
+using NationalInstruments.PackageBuilder.Engine.Models.Dtos;
 using System.Threading.Tasks;
 
 namespace NationalInstruments.PackageBuilder.Engine
@@ -27,4 +29,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         Task<IDeserializationResult<T>> HydrateAsync(U dto);
     }
 
+    internal interface ISolutionMappingService : IMappingService<ISolution, SolutionDto>
+    {
+    }
 }

@@ -47,7 +47,8 @@ namespace NationalInstruments.PackageBuilder.Engine
             string destinationDirectory,
             CancellationToken token,
             IEnumerable<string> inlinePackagePaths = null,
-            bool includeEulas = false);
+            bool includeEulas = false,
+            bool supressUserMessages = false);
 
         /// <summary>
         /// Download the given packages from the feed and all their dependencies to the destination directory

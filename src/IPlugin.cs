@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 
 using System.Threading;
+using NationalInstruments.Core;
 using NationalInstruments.PackageBuilder.Engine.Models;
 
 namespace NationalInstruments.PackageBuilder.Engine
@@ -13,6 +14,11 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// </summary>
     public interface IPlugin : IDisposable
     {
+        /// <summary>
+        /// Query a plugin for its services.
+        /// </summary>
+        QueryResult<T> QueryService<T>() where T : class;
+
         /// <summary>
         /// The plugin's name.
         /// </summary>

@@ -26,4 +26,11 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <returns><see langword="true"/> if replacement was successful, otherwise <see langword="false"/>.</returns>
         bool ReplacePlugin(IPlugin pluginToReplace, IPlugin replacementPlugin);
     }
+
+    /// <summary>
+    /// An Autofac module a plugin exports beside its IPlugin, for the host to register.
+    /// </summary>
+    public interface IPluginModule : Autofac.Core.IModule
+    {
+    }
 }

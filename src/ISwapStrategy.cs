@@ -17,4 +17,12 @@ namespace NationalInstruments.PackageBuilder.Engine
         IEnumerable<ITargetRootDirectory> TargetsToRemove { get; }
         IEnumerable<RequiredTargetMove> RequiredMoves { get; }
     }
+
+    public interface ISwap64ToAnyStrategy : ISwapStrategy
+    {
+    }
+
+    public interface ISwapAnyTo64Strategy : ISwapStrategy
+    {
+    }
 }

@@ -51,4 +51,8 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         bool IsVisibleOn(PackageArchitecture architecture);
     }
+
+    public interface IArchitectureSensitive : ITargetRootDirectory
+    {
+    }
 }

@@ -318,7 +318,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             if (failedStagedList.Any())
             {
                 var message = LogDetails.CreateList(null, failedStagedList);
-                Logger.LogMessage(MessageMetadata.FilesFailedToCopy, Operation.Stage, Duration.Stateful, messageParams: new object[] { failedStagedList.Count }, logDetails: message, correspondsToCustomerFacingItem: feedName);
+                Logger.LogMessage(MessageMetadata.FilesFailedToCopy, Operation.Stage, Duration.Stateful, logMessageParameters: new object[] { failedStagedList.Count }, logDetails: message, source: feedName);
                 throw new HandledException($"Break build: {MessageMetadata.FilesFailedToCopy.Message}");
             }
         }

@@ -8,4 +8,7 @@ namespace NationalInstruments.PackageBuilder.Engine {
 		public LogException (string message, Exception ex = null) : base(message, ex) {
 		}
 	}
+
+	public interface ILogException {
+	}
 }

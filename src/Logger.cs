@@ -7,9 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using NationalInstruments.PackageBuilder.ErrorCodes;
-using NationalInstruments.PackageBuilder.Exceptions;
 using NationalInstruments.PackageBuilder.Engine.Models;
-using NationalInstruments.PackageBuilder.Models;
 using NationalInstruments.PackageManagement.Core;
 
 namespace NationalInstruments.PackageBuilder.Engine

@@ -51,7 +51,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             // may do real asynchronous work behind the same signature.
             return await Task.FromResult(
                 new DeserializationResult<T>(
-                    Mapper.Map<T>(dto)));
+                    Mapper.Map<T>(dto), System.Linq.Enumerable.Empty<string>()));
         }
     }
 }

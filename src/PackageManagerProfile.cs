@@ -34,7 +34,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             // version; an unparsable string is an error rather than being skipped.
             CreateMap<string, IPackageRelationship>()
                 .ConstructUsing(
-                    s =>
+                    (s, _) =>
                     {
                         Match match = PackageRelationship.PackageRelationshipRegex.Match(s);
                         if (!match.Success)
@@ -68,7 +68,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                         // The resolver adds relationships to the destination and returns null;
                         // keeping the destination value stops that null from replacing the
                         // collection.
-                        opt.ResolveUsing<PackageRelationshipsResolver>();
+                        opt.MapFrom<PackageRelationshipsResolver>();
                         opt.UseDestinationValue();
                     })
                 .ForMember(
@@ -91,7 +91,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                             pm.GetAttribute("WinInstType", CultureInfo.InvariantCulture).OrdinalEquals("legacy", ignoreCase: true)))
                 .ForMember(
                     pd => pd.Runtime,
-                    m => m.ResolveUsing(pm =>
+                    m => m.MapFrom((pm, _) =>
                     {
                         // A missing or non-numeric compatibility version makes the package
                         // non-runtime.
@@ -111,8 +111,8 @@ namespace NationalInstruments.PackageBuilder.Engine
                     }))
                 .ForMember(
                     pd => pd.BuildStatus,
-                    m => m.ResolveUsing(
-                        pm => 
+                    m => m.MapFrom(
+                        (pm, _) => 
                         {
                             // Packages read from the package manager are treated as already built,
                             // with the build recorded against their file name and version.

@@ -257,7 +257,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 // with its reason and solution.
                 if ((Int32)ex.Error == -125704)
                 {
-                    var logDetails = LogDetails.CreateList(reasonSolutionItems: new string[]
+                    var logDetails = LogDetails.CreateList(list: new string[]
                     {
                         MessageMetadata.NIPackageManagerIsInUse.Reason,
                         MessageMetadata.NIPackageManagerIsInUse.Solution,
@@ -269,7 +269,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 // This code is reported as a start-up failure, with its reason and solution.
                 if ((Int32)ex.Error == -125702)
                 {
-                    var logDetails = LogDetails.CreateList(reasonSolutionItems: new string[]
+                    var logDetails = LogDetails.CreateList(list: new string[]
                     {
                         MessageMetadata.NIPackageManagerStartupFailed.Reason,
                         MessageMetadata.NIPackageManagerStartupFailed.Solution,
@@ -284,7 +284,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 var message =
                     "NI Package Manager: " + description + "\n\nFor more error details, refer to NI Package Manager log files located in the %LocalAppData%\\National Instruments\\NI Package Manager\\Logs directory.";
 
-                var packageLogDetails = LogDetails.CreateString(messageDetails: message);
+                var packageLogDetails = LogDetails.CreateString(details: message);
 
                 throw new DetailedException(MessageMetadata.NIPackageManagerStartupFailed, packageLogDetails);
             }

@@ -17,7 +17,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// Set from the resolution context on every Resolve call; it is read lazily while the
         /// relationship sequence is enumerated, so it must be assigned before the loop below runs.
         /// </summary>
-        private IMapper _mapper;
+        private IRuntimeMapper _mapper;
 
         /// <summary>
         /// Converts PackageMetadata into an ObservableCollection of IPackageRelationships

@@ -77,7 +77,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         [SuppressMessage("Design", "CA1031:Do not catch general exception types", Justification = "Go on -- just return the path")]
 
-        public static string TryGetRelativePath(string relativeToDirectory, string path)
+        public static string TryGetRelativePath(this string relativeToDirectory, string path)
         {
             try
             {

@@ -742,7 +742,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 }
 
                 var logDetail = LogDetails.CreateTable(intersectionLogInformation);
-                _logger.LogMessage(MessageMetadata.ExtensionHandledByMultipleSupportPackages, Operation.None, Duration.Transient, details: logDetail);
+                _logger.LogMessage(MessageMetadata.ExtensionHandledByMultipleSupportPackages, Operation.None, Duration.Transient, logDetails: logDetail);
             }
         }
 

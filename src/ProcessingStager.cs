@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using NationalInstruments.PackageBuilder.Engine.Extensions.Plugin;
 
 namespace NationalInstruments.PackageBuilder.Engine
 {

@@ -40,7 +40,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             LogicalName = logicalName;
             // Trailing separators are stripped so that prefix matching and replacement line up.
             // For example, "C:\X\" becomes "C:\X", so "C:\X\a" maps to "[L]\a".
-            PhysicalPath = physicalPath.TrimEnd(NiLongPath.DirectorySeparatorChar);
+            PhysicalPath = physicalPath?.TrimEnd(NiLongPath.DirectorySeparatorChar);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using AutoMapper;
+using AutoMapper.Internal;
 using NationalInstruments.PackageBuilder.ErrorCodes;
 using NationalInstruments.PackageBuilder.Engine.Models;
 using NationalInstruments.PackageBuilder.Engine.Models.Dtos;
@@ -344,7 +345,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             string solutionDirectory, Dictionary<DistributionItemDto, IDistributionItem> distributionItemsByDto,
             List<string> warnings)
         {
-            var distributionModelType = Mapper.ConfigurationProvider.GetAllTypeMaps()
+            var distributionModelType = Mapper.ConfigurationProvider.Internal().GetAllTypeMaps()
                 .Where(t => !t.DestinationType.IsAbstract).First(t => t.DestinationType.IsInstanceOfType(distributionDto))
                 .SourceType;
 
@@ -717,7 +718,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         private IFeed GetFeed(FeedDto feedDto, ISolution solution)
         {
-            var feedModelType = Mapper.ConfigurationProvider.GetAllTypeMaps()
+            var feedModelType = Mapper.ConfigurationProvider.Internal().GetAllTypeMaps()
                 .Where(t => !t.DestinationType.IsAbstract).First(t => t.DestinationType.IsInstanceOfType(feedDto))
                 .SourceType;
 

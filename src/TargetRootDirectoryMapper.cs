@@ -247,18 +247,25 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <returns></returns>
         public string GetNiDir32Bit()
         {
-            // Always reads the 32-bit registry view, whatever the bitness of the process.
-            var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-            localKey = localKey.OpenSubKey(@"SOFTWARE\National Instruments\Common\Installer");
-            if (localKey != null)
+            try
             {
-                var regValue = localKey.GetValue("NIDIR");
+                // Always reads the 32-bit registry view, whatever the bitness of the process.
+                var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+                localKey = localKey.OpenSubKey(@"SOFTWARE\National Instruments\Common\Installer");
+                if (localKey != null)
+                {
+                    var regValue = localKey.GetValue("NIDIR");
 
-                // A missing value gives an empty string, so Combine then yields the relative path
-                // "Shared".
-                return regValue?.ToString() ?? string.Empty;
+                    // A missing value gives an empty string, so Combine then yields the relative path
+                    // "Shared".
+                    return regValue?.ToString() ?? string.Empty;
+                }
+                return string.Empty;
             }
-            return string.Empty;
+            catch (Exception ex) when (ExceptionFilter.Registry(ex))
+            {
+                return string.Empty;
+            }
         }
 
         /// <summary>
@@ -274,15 +281,22 @@ namespace NationalInstruments.PackageBuilder.Engine
                 return GetNiDir32Bit();
             }
 
-            var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-            localKey = localKey.OpenSubKey(@"SOFTWARE\National Instruments\Common\Installer");
-            if (localKey != null)
+            try
             {
-                var regValue = localKey.GetValue("NIDIR64");
+                var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+                localKey = localKey.OpenSubKey(@"SOFTWARE\National Instruments\Common\Installer");
+                if (localKey != null)
+                {
+                    var regValue = localKey.GetValue("NIDIR64");
 
-                return regValue?.ToString() ?? string.Empty;
+                    return regValue?.ToString() ?? string.Empty;
+                }
+                return string.Empty;
             }
-            return string.Empty;
+            catch (Exception ex) when (ExceptionFilter.Registry(ex))
+            {
+                return string.Empty;
+            }
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using NationalInstruments.PackageManagement;
 using NationalInstruments.PackageManagement.Core;
 using NationalInstruments.PackageManagement.Core.FilePackageInstructions;
+using NipkgCustomExecute = NationalInstruments.PackageManagement.Core.FilePackageInstructions.CustomExecute;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models
 {
@@ -10,14 +11,14 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
     /// </summary>
     public static class CustomExecuteNipkgConverterExtensions
     {
-        internal static CustomExecute ConvertToNipkgCustomExecute(this ICustomExecute obnenoCustomExecute)
+        internal static NipkgCustomExecute ConvertToNipkgCustomExecute(this ICustomExecute obnenoCustomExecute)
         {
             // The exe name becomes relative to the converted root, carrying any path left over
             // after the root split.
             var (exeNameRoot, exeName) = ConvertRootAndExeNameFromObnenoToNipkg(obnenoCustomExecute);
             var arguments = FormatArguments(obnenoCustomExecute.Arguments);
 
-            return new CustomExecute
+            return new NipkgCustomExecute
             {
                 Arguments = arguments,
                 ExeName = exeName,
@@ -69,25 +70,25 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         /// <summary>
         /// None and any unlisted value throw, so Schedule must be set before converting.
         /// </summary>
-        internal static CustomExecute.ScheduleOption ConvertScheduleTypeFromObnenoToNipkg(ScheduleType schedule)
+        internal static NipkgCustomExecute.ScheduleOption ConvertScheduleTypeFromObnenoToNipkg(ScheduleType schedule)
         {
             switch (schedule)
             {
                 case ScheduleType.Pre:
-                    return CustomExecute.ScheduleOption.Pre;
+                    return NipkgCustomExecute.ScheduleOption.Pre;
                 case ScheduleType.Post:
-                    return CustomExecute.ScheduleOption.Post;
+                    return NipkgCustomExecute.ScheduleOption.Post;
                 case ScheduleType.Postall:
-                    return CustomExecute.ScheduleOption.Postall;
+                    return NipkgCustomExecute.ScheduleOption.Postall;
                 case ScheduleType.None:
                 default:
                     throw new ArgumentOutOfRangeException(nameof(schedule), schedule, null);
             }
         }
 
-        internal static CustomExecute.YesNoOption ConvertBoolToYesNo(bool value)
+        internal static NipkgCustomExecute.YesNoOption ConvertBoolToYesNo(bool value)
         {
-            return value ? CustomExecute.YesNoOption.Yes : CustomExecute.YesNoOption.No;
+            return value ? NipkgCustomExecute.YesNoOption.Yes : NipkgCustomExecute.YesNoOption.No;
         }
 
         internal static string FormatArguments(string arguments)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using NationalInstruments.PackageBuilder.Engine.Infrastructure;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models
 {

@@ -17,4 +17,8 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 
         void SetValue(object value);
     }
+
+    public interface ICustomConfigurationOptionValue : IConfigurationOptionValue
+    {
+    }
 }

@@ -43,4 +43,8 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 
         void Delete();
     }
+
+    public interface ISourceDistribution : IDistribution
+    {
+    }
 }

@@ -46,4 +46,8 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         /// </summary>
         event System.EventHandler Deleted;
     }
+
+    public interface IDistributionDirectoryItem : IDistributionItem
+    {
+    }
 }

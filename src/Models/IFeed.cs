@@ -23,4 +23,12 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         bool AddProduct(IProduct product);
         bool RemoveProduct(IProduct product);
     }
+
+    public interface ILocalFeed : IFeed
+    {
+    }
+
+    public interface ISystemLinkFeed : IFeed
+    {
+    }
 }

@@ -21,4 +21,8 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         /// </summary>
         void RefreshErrors();
     }
+
+    public interface IBuildableBase : IModelBase
+    {
+    }
 }

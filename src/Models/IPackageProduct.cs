@@ -11,4 +11,17 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         /// </summary>
         bool IncludeNonRequiredRelations { get; set; }
     }
+
+    public interface ILocalFeedProduct : IPackageProduct
+    {
+    }
+
+    public interface IPackageInstallerPackageProduct : IPackageProduct
+    {
+        bool Preselect { get; set; }
+
+        bool CheckBoxDisabled { get; set; }
+
+        bool ForceVersion { get; set; }
+    }
 }

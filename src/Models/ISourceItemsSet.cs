@@ -30,5 +30,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         IEnumerable<ISourceItem> RecalculateReferenceCountsAndClearUnreferencedItems(IEnumerable<ISourceItem> rootItems);
 
         ISourceItem this[string sourceItemAbsolutePath] { get; }
+
+        uint GetReferenceCount(ISourceItem sourceItem);
     }
 }

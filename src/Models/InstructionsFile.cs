@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using NationalInstruments.PackageManagement.Core;
-using FilePackageInstructions = NationalInstruments.PackageManagement.Core.FilePackageInstructions;
+using FilePackageInstructions = NationalInstruments.PackageManagement.Core.FilePackageInstructions.FilePackageInstructions;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models
 {

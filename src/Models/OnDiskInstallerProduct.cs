@@ -1,5 +1,4 @@
 using System.IO;
-using NationalInstruments.PackageBuilder.Engine.Infrastructure;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models
 {

@@ -6,10 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Globalization;
 using System.IO;
-using NationalInstruments.PackageBuilder.Engine.Infrastructure;
-using NationalInstruments.PackageBuilder.Engine.Models.CustomExecutes;
 using NationalInstruments.PackageManagement.Core;
-using NationalInstruments.Shared;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models
 {

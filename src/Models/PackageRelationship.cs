@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Text.RegularExpressions;
-using NationalInstruments.PackageBuilder.Engine.Infrastructure;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models
 {

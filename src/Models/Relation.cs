@@ -13,5 +13,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         Replaces,
         Supplements,
         Enhances,
+        Breaks,
+        PreDepends,
     }
 }

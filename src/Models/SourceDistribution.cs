@@ -1,4 +1,3 @@
-using NationalInstruments.PackageBuilder.Engine.Models.CustomExecutes;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models
 {

@@ -6,7 +6,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
     /// <summary>
     /// Represents a file within the application's folder hierarchy that is a build host specific dependency.
     /// </summary>
-    public sealed class TransientDependency : ITransientDependency
+    public sealed class TransientDependency : ITransientDependency, IEnumerable<ITransientDependency>
     {
         #region Constructors
 

@@ -1,4 +1,3 @@
-using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models
 {

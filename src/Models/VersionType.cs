@@ -10,6 +10,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         [Display(Name ="Auto-update", Description = "The version will update to match the last built version")]
         AutoUpdate,
         [Display(Name = "Custom", Description = "Specify a specific version")]
-        Custom
+        Custom,
+        SyncWithPackage = AutoUpdate
     }
 }

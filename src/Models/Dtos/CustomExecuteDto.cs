@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using NationalInstruments.PackageBuilder.Engine.Tasks.Nifpkg;
 using NationalInstruments.PackageManagement;
 using NationalInstruments.PackageManagement.Core;
 using NationalInstruments.PackageManagement.Core.FilePackageInstructions;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using NationalInstruments.PackageBuilder.Engine.Tasks.Nifpkg.Layouts;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models.Dtos
 {

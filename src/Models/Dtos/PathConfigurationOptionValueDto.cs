@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models.Dtos
 {
