@@ -118,7 +118,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             builder.RegisterType<StringConfigurationOptionValue>().As<IStringConfigurationOptionValue>();
             builder.RegisterType<PathConfigurationOptionValue>().As<IPathConfigurationOptionValue>();
             builder.RegisterType<DialogConfigurationOptionValues>().As<IDialogConfigurationOptionValues>();
-            builder.RegisterType<CustomExecute>().As<ICustomExecute>();
+            builder.RegisterType<CustomExecute>().As<ICustomExecute>().UsingConstructor();
         }
 
         private static void RegisterServices(ContainerBuilder builder)

@@ -1,0 +1,36 @@
+using System.Reflection;
+
+namespace NationalInstruments.PackageBuilder.Engine.Tests;
+
+/// <summary>
+/// Runs the example start in this process, as the README starts it.
+/// </summary>
+public class StartTests
+{
+    private static int Start(params string[] args) =>
+        (int)Assembly.Load("Example").EntryPoint.Invoke(null, new object[] { args });
+
+    [Fact]
+    public void StartOpensRunsSavesAndExitsWithTheExitCode()
+    {
+        string solutionFile;
+        using (var engine = new EngineFixture())
+        {
+            var provider = engine.Resolve<ISolutionProvider>();
+            provider.NewSolution(true);
+            solutionFile = Path.Combine(Directory.CreateTempSubdirectory("engine-start-").FullName, "start.pbs");
+            Assert.True(provider.TrySaveSolution(solutionFile, out _));
+        }
+        var internalLog = Path.Combine(Path.GetDirectoryName(solutionFile), "internal.log");
+
+        Assert.Equal((int)ExitCode.Success, Start(solutionFile, "Analyze", "--overrideInternalLogFilePath=" + internalLog));
+
+        var log = File.ReadAllText(internalLog);
+        Assert.Contains(PublicStrings.SystemSummary, log);
+        Assert.Contains(PublicStrings.SolutionOpened.FormatUserText(solutionFile), log);
+        Assert.Equal((int)ExitCode.SolutionLoadError, Start(solutionFile + ".missing", "Analyze", "--overrideInternalLogFilePath=" + internalLog));
+        Assert.Contains(PublicStrings.SolutionOpenFailedCli, File.ReadAllText(internalLog));
+        Assert.Equal((int)ExitCode.CommandLineError, Start(solutionFile, "Unknown", "--overrideInternalLogFilePath=" + internalLog));
+        Directory.Delete(Path.GetDirectoryName(solutionFile), true);
+    }
+}
