@@ -103,6 +103,13 @@ namespace NationalInstruments.PackageBuilder.Engine
 
                 PathMatch newPathMatch;
 
+                // A root with no folder on this machine would leave a pattern that matches every
+                // path, so its rule is left out.
+                if (rootDirectory != null && string.IsNullOrEmpty(rootDirectory.PhysicalPath))
+                {
+                    return;
+                }
+
                 if (rootDirectory != null)
                 {
                     // Only the physical root is regex-escaped; the rest of the string stays a

@@ -774,8 +774,9 @@ namespace NationalInstruments.PackageBuilder.Engine
             if (IsDirectorySeparator(path[0]))
             {
                 // There is no valid way to specify a relative path with two initial slashes or
-                // \? as ? isn't valid for drive relative paths.
-                return !(path[1] == '?' || IsDirectorySeparator(path[1]));
+                // \? as ? isn't valid for drive relative paths. Where the separator is '/' there
+                // are no drives, so a rooted path is fully qualified.
+                return !(path[1] == '?' || IsDirectorySeparator(path[1]) || Path.DirectorySeparatorChar == '/');
             }
 
             // The only way to specify a fixed path that doesn't begin with two slashes

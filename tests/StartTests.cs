@@ -7,8 +7,10 @@ namespace NationalInstruments.PackageBuilder.Engine.Tests;
 /// </summary>
 public class StartTests
 {
+    // Run off xunit's synchronization context, as a console start has none. The start's folder
+    // is left in the temp folder: its logger may still be closing files there.
     private static int Start(params string[] args) =>
-        (int)Assembly.Load("Example").EntryPoint.Invoke(null, new object[] { args });
+        Task.Run(() => (int)Assembly.Load("Example").EntryPoint.Invoke(null, new object[] { args })).Result;
 
     [Fact]
     public void StartOpensRunsSavesAndExitsWithTheExitCode()
@@ -31,6 +33,5 @@ public class StartTests
         Assert.Equal((int)ExitCode.SolutionLoadError, Start(solutionFile + ".missing", "Analyze", "--overrideInternalLogFilePath=" + internalLog));
         Assert.Contains(PublicStrings.SolutionOpenFailedCli, File.ReadAllText(internalLog));
         Assert.Equal((int)ExitCode.CommandLineError, Start(solutionFile, "Unknown", "--overrideInternalLogFilePath=" + internalLog));
-        Directory.Delete(Path.GetDirectoryName(solutionFile), true);
     }
 }

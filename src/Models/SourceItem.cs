@@ -209,7 +209,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 
         public string GetRelativePathTo(ISourceItem sourceItem)
         {
-            return PathExtensions.MakeRelativePathTo(sourceItem.DirectoryName, AbsolutePath);
+            return PathExtensions.MakeRelativePathTo(DirectoryName, sourceItem.AbsolutePath);
         }
 
         public IEnumerable<ISourceItem> GetParentFileItems()

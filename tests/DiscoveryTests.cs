@@ -1,0 +1,157 @@
+using Autofac.Features.Indexed;
+using NationalInstruments.PackageBuilder.Engine.Models;
+
+namespace NationalInstruments.PackageBuilder.Engine.Tests;
+
+public class DiscoveryTests
+{
+    private static ISolution NewSolution(EngineFixture engine)
+    {
+        var provider = engine.Resolve<ISolutionProvider>();
+        provider.NewSolution(true);
+        return provider.Solution;
+    }
+
+    private static IPackage AddPackage(EngineFixture engine, ISolution solution, params ISourceItem[] sources)
+    {
+        var package = (IPackage)engine.Resolve<IIndex<Type, Func<string, ISolution, IDistribution>>>()[typeof(IPackage)]("Acme", solution);
+        solution.AddDistribution(package);
+        var itemFactory = engine.Resolve<Func<ISourceItem, string, IDistributionFileItem>>();
+        foreach (var source in sources)
+        {
+            package.DistributionItems.Add(itemFactory(source, Path.Combine("[ProgramData]", "Acme", source.Name)));
+        }
+        return package;
+    }
+
+    private static ISourceItem Item(ISolution solution, string path) =>
+        solution.SourceItems.Single(i => i.AbsolutePath == path);
+
+    [Fact]
+    public async Task AddedFolderContentsBecomeSourceItems()
+    {
+        using var engine = new EngineFixture();
+        var solution = NewSolution(engine);
+        var a = engine.WriteFile(Path.Combine("in", "a.txt"));
+        var b = engine.WriteFile(Path.Combine("in", "lib", "b.txt"));
+        var folder = Path.Combine(engine.Folder, "in");
+
+        var added = await solution.AddDiscoverableItemsAsync(new[] { folder }, CancellationToken.None);
+
+        Assert.Equal(folder, Assert.Single(added).AbsolutePath);
+        Assert.Equal(added, solution.InputSourceItems);
+        Assert.Contains(b, Item(solution, Path.GetDirectoryName(b)).DependentItems.Select(i => i.AbsolutePath));
+        Assert.Contains(a, Item(solution, folder).DependentItems.Select(i => i.AbsolutePath));
+        Assert.Contains("Discovery found 3 new dependencies.", engine.LogText);
+    }
+
+    [Fact]
+    public void UndiscoverableDirectoryIsNotScannedAndCannotBeAddedTwice()
+    {
+        using var engine = new EngineFixture();
+        var solution = NewSolution(engine);
+        engine.WriteFile(Path.Combine("in", "a.txt"));
+        var folder = Path.Combine(engine.Folder, "in");
+
+        var item = solution.AddUndiscoverableDirectories(new[] { folder }).Single();
+        var again = solution.AddUndiscoverableDirectories(new[] { folder }).Single();
+
+        Assert.False(item.IsDiscoverable);
+        Assert.Empty(item.DependentItems);
+        Assert.DoesNotContain(item, solution.SourceItems);
+        Assert.Null(again);
+        Assert.Single(solution.InputSourceItems);
+        Assert.Contains(PublicStrings.CannotAddDuplicateDirectories + folder, engine.LogText);
+    }
+
+    [Fact]
+    public async Task PackagedFilesOfAMovedFolderAreReconnected()
+    {
+        using var engine = new EngineFixture();
+        var solution = NewSolution(engine);
+        var a = engine.WriteFile(Path.Combine("in", "a.txt"));
+        var b = engine.WriteFile(Path.Combine("in", "b.txt"));
+        var folder = Path.Combine(engine.Folder, "in");
+        var input = (await solution.AddDiscoverableItemsAsync(new[] { folder }, CancellationToken.None)).Single();
+        var package = AddPackage(engine, solution, Item(solution, a), Item(solution, b));
+        var moved = Path.Combine(engine.Folder, "moved", "in");
+        Directory.CreateDirectory(Path.GetDirectoryName(moved));
+        Directory.Move(folder, moved);
+        solution.UpdateConnections(Item(solution, a));
+        solution.UpdateConnections(Item(solution, b));
+        Assert.Equal(2, solution.GetDisconnectedDistributionItems().Count());
+
+        await solution.ReassignInputItemAsync(input, moved, CancellationToken.None);
+
+        Assert.Empty(solution.GetDisconnectedDistributionItems());
+        Assert.Equal(
+            new[] { Path.Combine(moved, "a.txt"), Path.Combine(moved, "b.txt") },
+            package.DistributionItems.Select(i => i.SourceItem.AbsolutePath).OrderBy(p => p));
+        Assert.Equal(moved, Assert.Single(solution.InputSourceItems).AbsolutePath);
+        Assert.Contains("Discovery automatically reconnected 2 distribution items.", engine.LogText);
+    }
+
+    [Fact]
+    public async Task DeletingAnInputItemDeletesItsPackagedFiles()
+    {
+        using var engine = new EngineFixture();
+        var solution = NewSolution(engine);
+        var a = engine.WriteFile(Path.Combine("in", "a.txt"));
+        var input = (await solution.AddDiscoverableItemsAsync(new[] { Path.Combine(engine.Folder, "in") }, CancellationToken.None)).Single();
+        var package = AddPackage(engine, solution, Item(solution, a));
+
+        solution.DeleteInputItem(input);
+
+        Assert.Empty(solution.InputSourceItems);
+        Assert.DoesNotContain(a, solution.SourceItems.Select(i => i.AbsolutePath));
+        Assert.Empty(package.DistributionItems);
+    }
+
+    [Fact]
+    public async Task RediscoveryDisconnectsAMissingPackagedFileAndReconnectsItWhenItReturns()
+    {
+        using var engine = new EngineFixture();
+        var solution = NewSolution(engine);
+        var a = engine.WriteFile(Path.Combine("in", "a.txt"));
+        await solution.AddDiscoverableItemsAsync(new[] { Path.Combine(engine.Folder, "in") }, CancellationToken.None);
+        var item = AddPackage(engine, solution, Item(solution, a)).DistributionItems.Single();
+        var builder = engine.Resolve<IBuilder>();
+
+        File.Delete(a);
+        await builder.DiscoverInputItemsAsync(solution.InputSourceItems, solution.SourceItemsSet, CancellationToken.None);
+        Assert.False(item.Connected);
+        Assert.DoesNotContain(a, solution.SourceItems.Select(i => i.AbsolutePath));
+
+        File.WriteAllText(a, "back");
+        await builder.DiscoverInputItemsAsync(solution.InputSourceItems, solution.SourceItemsSet, CancellationToken.None);
+        Assert.True(item.Connected);
+        Assert.Same(Item(solution, a), item.SourceItem);
+        Assert.Contains("Discovery automatically reconnected 1 distribution items.", engine.LogText);
+    }
+
+    [Fact]
+    public async Task ExcludedPathIsLeftOutOfDiscoveryAndRulesAreSaved()
+    {
+        using var engine = new EngineFixture();
+        var solution = NewSolution(engine);
+        var kept = engine.WriteFile(Path.Combine("in", "kept.txt"));
+        var skipped = engine.WriteFile(Path.Combine("in", "skipped.txt"));
+        var exclusions = engine.Resolve<IExclusionInfo>();
+        exclusions.AddPathMatch("skipped", exclude: true);
+
+        await solution.AddDiscoverableItemsAsync(new[] { Path.Combine(engine.Folder, "in") }, CancellationToken.None);
+        var writer = new StringWriter();
+        exclusions.SaveMatchStrings(writer);
+
+        var paths = solution.SourceItems.Select(i => i.AbsolutePath).ToList();
+        Assert.Contains(kept, paths);
+        Assert.DoesNotContain(skipped, paths);
+        var lines = writer.ToString().Split(Environment.NewLine);
+        Assert.Equal(
+            new[] { "[Exclude Paths]", "[Include Paths]", "[Exclude Company Products]", "[Include Company Products]" },
+            lines.Where(l => l.EndsWith(" Paths]") || l.EndsWith(" Products]")));
+        Assert.Equal("skipped", lines[1]);
+        // Discovery loaded the defaults into the same rules the caller added to.
+        Assert.Contains("Microsoft, Office", lines);
+    }
+}
