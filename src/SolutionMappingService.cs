@@ -75,6 +75,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             List<string> warnings = new List<string>();
             ISolution solution = _solutionFactory(dto.Name);
             solution.SaveLocation = dto.SaveLocation;
+            solution.TestStandMode = dto.TestStandMode;
             _packageManagerWrapper.ResetState();
             // This needs to take PluginConfigurationOptions into account when parsing source items
             // so the solution must be hydrated before hydrating source items.

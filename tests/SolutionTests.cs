@@ -1,7 +1,27 @@
+using AutoMapper;
+using Autofac.Features.Indexed;
+using NationalInstruments.PackageBuilder.Engine.Models;
+
 namespace NationalInstruments.PackageBuilder.Engine.Tests;
 
 public class SolutionTests
 {
+    private static ISolution NewSolution(EngineFixture engine)
+    {
+        var provider = engine.Resolve<ISolutionProvider>();
+        provider.NewSolution(true);
+        return provider.Solution;
+    }
+
+    private static IDistribution NewDistribution<T>(EngineFixture engine, ISolution solution, string name) where T : IDistribution =>
+        engine.Resolve<IIndex<Type, Func<string, ISolution, IDistribution>>>()[typeof(T)](name, solution);
+
+    private static IFeed NewFeed<T>(EngineFixture engine, ISolution solution, string name) where T : IFeed =>
+        engine.Resolve<IIndex<Type, Func<string, ISolution, IFeed>>>()[typeof(T)](name, solution);
+
+    private static IProduct NewProduct<TFeed>(EngineFixture engine, IPackage package) where TFeed : IFeed =>
+        engine.Resolve<IIndex<Type, Func<IPackage, IProduct>>>()[typeof(TFeed)](package);
+
     [Fact]
     public void NewSolutionIsNamedAndHasNoSaveLocation()
     {
@@ -12,5 +32,176 @@ public class SolutionTests
 
         Assert.Equal(PublicStrings.NewSolutionName, provider.Solution.Name);
         Assert.False(provider.HasSaveLocation);
+    }
+
+    [Fact]
+    public async Task SavedSolutionOpensAsTheSameModelAndDropsItemsUnderUnknownRoots()
+    {
+        using var engine = new EngineFixture();
+        var provider = engine.Resolve<ISolutionProvider>();
+        var solution = NewSolution(engine);
+        solution.TestStandMode = false;
+        var input = (await solution.AddDiscoverableItemsAsync(new[] { engine.WriteFile(Path.Combine("in", "readme.txt")) }, CancellationToken.None)).Single();
+        var package = (IPackage)NewDistribution<IPackage>(engine, solution, "Tool");
+        package.PackageName = "acme-tool";
+        solution.AddDistribution(package);
+        solution.AddDistribution(NewDistribution<ISourceDistribution>(engine, solution, "Sources"));
+        solution.AddDistribution(NewDistribution<ISourceDistribution>(engine, solution, "Docs"));
+        var destination = Path.Combine("[ProgramData]", "Acme", "readme.txt");
+        engine.Resolve<Func<ISourceItem, string, IDistributionFileItem>>()(input, destination).MoveToDistribution(package);
+        var feed = NewFeed<ILocalFeed>(engine, solution, "Repo");
+        var installer = NewFeed<IPackageInstaller>(engine, solution, "Installer");
+        solution.Feeds.Add(feed);
+        solution.Feeds.Add(installer);
+        feed.AddProduct(NewProduct<LocalFeed>(engine, package));
+        installer.AddProduct(NewProduct<PackageInstaller>(engine, package));
+        var path = Path.Combine(engine.Folder, "demo.pbs");
+
+        Assert.True(provider.TrySaveSolution(path, out var failure), failure);
+        var result = await provider.TryLoadSolutionAsync(path);
+
+        Assert.Empty(result.Warnings);
+        var loaded = provider.Solution;
+        Assert.False(loaded.TestStandMode);
+        Assert.Equal(new[] { "Tool", "Sources", "Docs" }, loaded.Distributions.Select(d => d.Name));
+        var loadedPackage = Assert.IsAssignableFrom<IPackage>(loaded.Distributions[0]);
+        Assert.Equal(("Tool", "acme-tool"), (loadedPackage.Name, loadedPackage.PackageName));
+        var item = Assert.Single(loadedPackage.DistributionItems);
+        Assert.Equal((destination, true, input.AbsolutePath), (item.DestinationRelativePath, item.Connected, item.SourceItem.AbsolutePath));
+        Assert.Equal(loaded.Distributions, loaded.DistributionGroups.Select(g => Assert.Single(g.Distributions)));
+        Assert.Equal(new[] { "Repo", "Installer" }, loaded.Feeds.Select(f => f.Name));
+        Assert.Equal(new[] { typeof(LocalFeed), typeof(PackageInstaller) }, loaded.Feeds.Select(f => f.GetType()));
+        Assert.All(loaded.Feeds, f => Assert.Same(loadedPackage, Assert.IsAssignableFrom<IPackageProduct>(Assert.Single(f.Products)).Package));
+
+        File.WriteAllText(path, File.ReadAllText(path).Replace("[ProgramData]", "[Nowhere]"));
+        result = await provider.TryLoadSolutionAsync(path);
+
+        Assert.Contains(result.Warnings, w => w.Contains("[Nowhere]"));
+        Assert.Empty(provider.Solution.Distributions[0].DistributionItems);
+    }
+
+    [Fact]
+    public void ExportedSchemaDescribesSolutionAndPackage()
+    {
+        using var engine = new EngineFixture();
+        var path = Path.Combine(engine.Folder, "solution.xsd");
+
+        engine.Resolve<ISolutionXmlSerializationService>().ExportSchema(path);
+
+        var schema = File.ReadAllText(path);
+        Assert.Contains("complexType name=\"Solution\"", schema);
+        Assert.Contains("complexType name=\"Package\"", schema);
+    }
+
+    [Fact]
+    public void DistributionsShareAGroupVersionUpRelateAndReportBadNames()
+    {
+        using var engine = new EngineFixture();
+        var solution = NewSolution(engine);
+        var package = (IPackage)NewDistribution<IPackage>(engine, solution, "Tool");
+        var sources = NewDistribution<ISourceDistribution>(engine, solution, "Sources");
+        solution.AddDistribution(package);
+        solution.AddDistribution(sources);
+        Assert.Equal(new[] { package, sources }, Assert.Single(solution.DistributionGroups).Distributions);
+        sources.Delete();
+        Assert.Equal(new[] { package }, solution.Distributions);
+        Assert.Equal(new[] { package }, Assert.Single(solution.DistributionGroups).Distributions);
+
+        package.Version = "1.2.3.4";
+        package.IncrementVersion();
+        Assert.Equal("1.2.3.5", package.Version);
+        package.AutoIncrementVersion = AutoIncrementVersionNumber.Update;
+        package.IncrementVersion();
+        Assert.Equal("1.2.4.0", package.Version);
+
+        var relationship = engine.Resolve<IMapper>().Map<IPackageRelationship>("acme-tool (>= 1.2.3)");
+        Assert.Equal(("acme-tool", Constraint.LaterOrEqual, "1.2.3"), (relationship.PackageName, relationship.Constraint, relationship.Version));
+        relationship.Package = package;
+        package.Name = "Renamed";
+        Assert.Equal("Renamed", relationship.DisplayName);
+
+        package.PackageName = "acme-tool";
+        package.Synopsis = "A tool.";
+        package.RefreshErrors();
+        Assert.Empty(package.GetAllErrors());
+        package.PackageName = "Bad Name";
+        Assert.NotEmpty(package.GetAllErrors()[nameof(IPackage.PackageName)]);
+    }
+
+    [Fact]
+    public void FeedsTakeOnlyTheirOwnProductKindsAndLetGoOfDeletedOnes()
+    {
+        using var engine = new EngineFixture();
+        var solution = NewSolution(engine);
+        var package = (IPackage)NewDistribution<IPackage>(engine, solution, "Tool");
+        solution.AddDistribution(package);
+        var feed = NewFeed<ILocalFeed>(engine, solution, "Repo");
+        var installer = NewFeed<IPackageInstaller>(engine, solution, "Installer");
+        solution.Feeds.Add(feed);
+        solution.Feeds.Add(installer);
+
+        Assert.False(installer.AddProduct(NewProduct<LocalFeed>(engine, package)));
+        Assert.False(feed.AddProduct(NewProduct<PackageInstaller>(engine, package)));
+        Assert.True(feed.AddProduct(NewProduct<LocalFeed>(engine, package)));
+        Assert.False(feed.AddProduct(NewProduct<LocalFeed>(engine, package)));
+        Assert.True(installer.AddProduct(NewProduct<PackageInstaller>(engine, package)));
+        Assert.Equal(new[] { feed, installer }, package.Feeds);
+
+        solution.DeleteFeed(feed);
+        Assert.Equal(new[] { installer }, solution.Feeds);
+        Assert.Equal(new[] { installer }, package.Feeds);
+        package.Delete();
+        Assert.Empty(installer.Products);
+    }
+
+    [Fact]
+    public async Task DistributionItemsMoveBetweenDistributionsAndProtectedDirectoriesRefuseDrops()
+    {
+        using var engine = new EngineFixture();
+        var solution = NewSolution(engine);
+        var input = (await solution.AddDiscoverableItemsAsync(new[] { engine.WriteFile("readme.txt") }, CancellationToken.None)).Single();
+        var first = NewDistribution<IPackage>(engine, solution, "First");
+        var second = NewDistribution<ISourceDistribution>(engine, solution, "Second");
+        solution.AddDistribution(first);
+        solution.AddDistribution(second);
+        var root = engine.Resolve<ITargetRootDirectoryMapper>().FindTargetRoot("[ProgramData]");
+        var rootItem = engine.Resolve<Func<ITargetRootDirectory, IDistribution, IDistributionRootDirectoryItem>>()(root, first);
+        var directory = engine.Resolve<Func<string, string, IDistributionDirectoryItem>>()("Acme", Path.Combine(root.LogicalName, "Acme"));
+        var file = engine.Resolve<Func<ISourceItem, string, IDistributionFileItem>>()(input, Path.Combine(root.LogicalName, "Acme", "readme.txt"));
+        Assert.Equal((root.LogicalName, first), (rootItem.DestinationRelativePath, rootItem.OwnerDistribution));
+
+        directory.MoveToDistribution(first);
+        file.MoveToDistribution(first);
+        file.MoveToDistribution(second);
+
+        Assert.Equal(new IDistributionItem[] { directory }, first.DistributionItems);
+        Assert.Same(second, file.OwnerDistribution);
+        Assert.Equal(1, input.DistributionInclusionCount);
+        file.Delete();
+        Assert.Empty(second.DistributionItems);
+        Assert.Equal(0, input.DistributionInclusionCount);
+
+        var drops = engine.Resolve<IDropBehaviorOverrides>();
+        Assert.True(drops.AllowDrop(directory.DestinationRelativePath));
+        Assert.False(drops.AllowDrop(Path.Combine(root.LogicalName, "Protected", "a.txt")));
+    }
+
+    [Fact]
+    public async Task UnknownPluginSettingOfAnUnknownTypeStillLoadsWithAWarning()
+    {
+        using var engine = new EngineFixture();
+        var provider = engine.Resolve<ISolutionProvider>();
+        NewSolution(engine);
+        var path = Path.Combine(engine.Folder, "plugins.pbs");
+        Assert.True(provider.TrySaveSolution(path, out _));
+        File.WriteAllText(path, File.ReadAllText(path)
+            .Replace("<Name>Test plugin setting</Name>", "<Name>Gone plugin setting</Name>")
+            .Replace("<HasDefaultValues>true</HasDefaultValues>", "<HasDefaultValues>false</HasDefaultValues>")
+            .Replace("i:type=\"DialogConfigurationOptionValue\"", "i:type=\"GonePluginValue\""));
+
+        var result = await provider.TryLoadSolutionAsync(path);
+
+        Assert.True(result.Success);
+        Assert.Contains(result.Warnings, w => w.Contains("Gone plugin setting"));
     }
 }

@@ -34,4 +34,23 @@ public class StartTests
         Assert.Contains(PublicStrings.SolutionOpenFailedCli, File.ReadAllText(internalLog));
         Assert.Equal((int)ExitCode.CommandLineError, Start(solutionFile, "Unknown", "--overrideInternalLogFilePath=" + internalLog));
     }
+
+    [Fact]
+    public async Task DiscoverActionAddsNewFilesOfTheInputFolderToTheSavedFile()
+    {
+        var folder = Directory.CreateTempSubdirectory("engine-start-").FullName;
+        var input = Directory.CreateDirectory(Path.Combine(folder, "in")).FullName;
+        var solutionFile = Path.Combine(folder, "discover.pbs");
+        using (var engine = new EngineFixture())
+        {
+            var provider = engine.Resolve<ISolutionProvider>();
+            provider.NewSolution(true);
+            await provider.Solution.AddDiscoverableItemsAsync(new[] { input }, CancellationToken.None);
+            Assert.True(provider.TrySaveSolution(solutionFile, out _));
+        }
+        File.WriteAllText(Path.Combine(input, "late.txt"), "new");
+
+        Assert.Equal((int)ExitCode.Success, Start(solutionFile, "Discover", "--overrideInternalLogFilePath=" + Path.Combine(folder, "internal.log")));
+        Assert.Contains("late.txt", File.ReadAllText(solutionFile));
+    }
 }

@@ -79,7 +79,7 @@ public class TestPlugin : IPlugin, IAnalysisRule<IDistributionGroup>
     public void PreDiscovery(CancellationToken token) { }
     public void PostDiscovery(CancellationToken token) { }
     public IEnumerable<LogEntryPayload> GetBuildSummary() => Array.Empty<LogEntryPayload>();
-    public IEnumerable<string> GetDefaultProtectedDirectories() => Array.Empty<string>();
+    public IEnumerable<string> GetDefaultProtectedDirectories() => new[] { Path.Combine("[ProgramData]", "Protected") };
     public void UpdateDistributionName(IList<IConfigurationOptionValue> optionValues, string oldDistributionName, string newDistributionName) { }
     public void UpdateArchitecture(IList<IConfigurationOptionValue> optionValues, IPackage package, IEnumerable<IRequiredTargetMove> requiredMoves) { }
     public void Dispose() { }

@@ -73,15 +73,14 @@ namespace NationalInstruments.PackageBuilder.Engine.Models.Dtos
         {
             get
             {
-                // Packages sort by relationship tree height; other distributions use default
-                // ordering, which throws unless they are comparable. Group order follows the first
-                // item's kind.
+                // Packages sort by relationship tree height; other distributions keep their
+                // order. Group order follows the first item's kind.
                 return Distributions = Distributions?
                 .GroupBy(d => d is PackageDto)
                 .SelectMany(g =>
                     g.Key
                         ? g.OrderBy(p => DistributionDependencyTreeDepth((PackageDto)p))
-                        : g.OrderBy(o => o))
+                        : g.AsEnumerable())
                 .ToList() ?? new List<DistributionDto>();
             }
         }
