@@ -96,12 +96,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 return;
             }
 
-            if (await DoStepAsync(buildTarget, operation, token) == OperationResult.Success && operation == Operation.Build && buildTarget is IPackage package)
-            {
-                // Raised after the result is recorded, so the build status keeps the version that
-                // was built.
-                package.IncrementVersion();
-            }
+            await DoStepAsync(buildTarget, operation, token);
         }
 
         private async Task<OperationResult> DoStepAsync(IBuildableBase buildTarget, Operation operation, CancellationToken token)

@@ -24,7 +24,8 @@ namespace NationalInstruments.PackageBuilder.Engine
         public PackageManagerProfile(
             Func<string, ISolution, IPackage> packageFactory,
             Func<string, ISolution, ILocalFeed> localFeedFactory,
-            PackageRelationship.Factory packageRelationshipFactory
+            PackageRelationship.Factory packageRelationshipFactory,
+            PackageRelationshipsResolver packageRelationshipsResolver
             )
         {
             CreateMap<FeedConfiguration, IFeed>()
@@ -61,16 +62,9 @@ namespace NationalInstruments.PackageBuilder.Engine
                 .ForMember(pd => pd.MaintainerName, m => m.MapFrom(pm => maintainerNameRegex.Replace(pm.GetMaintainer(enUS), string.Empty).Trim()))
                 .ForMember(pd => pd.Messages, m => m.MapFrom(pm => pm.GetMessages(enUS)))
                 .ForMember(pd => pd.ReleaseNotes, m => m.MapFrom(pm => pm.GetReleaseNotes(enUS)))
-                .ForMember(
-                    pd => pd.PackageRelationships,
-                    opt =>
-                    {
-                        // The resolver adds relationships to the destination and returns null;
-                        // keeping the destination value stops that null from replacing the
-                        // collection.
-                        opt.MapFrom<PackageRelationshipsResolver>();
-                        opt.UseDestinationValue();
-                    })
+                // The collection is read-only, so AutoMapper cannot map into it; the resolver adds
+                // the relationships to the package after the map instead.
+                .ForMember(pd => pd.PackageRelationships, opt => opt.Ignore())
                 .ForMember(
                     pd => pd.RequiresImmediateReboot,
                     m => m.MapFrom(
@@ -125,7 +119,8 @@ namespace NationalInstruments.PackageBuilder.Engine
                             };
                         }
                         ))
-                .ConstructUsing(x => packageFactory(x.GetDisplayName(enUS), null));
+                .ConstructUsing(x => packageFactory(x.GetDisplayName(enUS), null))
+                .AfterMap((pm, pd, context) => packageRelationshipsResolver.Resolve(pm, pd, null, context));
         }
 
         /// <summary>

@@ -45,11 +45,11 @@ namespace NationalInstruments.PackageBuilder.Engine
             foreach(var relationship in relationshipList)
             {
                 // Relationships are added to the destination package itself rather than returned,
-                // because the member is mapped with UseDestinationValue.
+                // because its collection is read-only.
                 destination.AddPackageRelationship(relationship);
             }
-            // Returning null is paired with UseDestinationValue in the profile, so the package
-            // keeps its own collection, which already holds the added relationships.
+            // The profile runs this after the map and ignores the result; the package's own
+            // collection already holds the added relationships.
             return null;
         }
 

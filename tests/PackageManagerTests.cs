@@ -1,0 +1,60 @@
+using NationalInstruments.PackageBuilder.Engine.Models;
+using NationalInstruments.PackageBuilder.ErrorCodes;
+using NationalInstruments.PackageManagement.Core;
+
+namespace NationalInstruments.PackageBuilder.Engine.Tests;
+
+/// <summary>
+/// The package manager reads its feeds and installed list from PACKAGE_MANAGER_HOME, which is
+/// process-wide: the tests that set it stay in this class, so they never run at once.
+/// </summary>
+public class PackageManagerTests
+{
+    [Fact]
+    public async Task PackagesComeFromThePackageManagerHome()
+    {
+        using var engine = new EngineFixture();
+        engine.WriteFile(Path.Combine("home", "installed"), "Package: acme-tool\nVersion: 1.2.10\nArchitecture: windows_all\nDepends: acme-base (>= 1.0.0)\n");
+        engine.WriteFile(Path.Combine("home", "feeds", "main", "Packages"), "Package: acme-lib\nVersion: 2.0\nArchitecture: windows_x64\nFilename: acme-lib_2.0_windows_x64.nipkg\n");
+        var previousHome = Environment.GetEnvironmentVariable(PackageManager.HomeVariable);
+        Environment.SetEnvironmentVariable(PackageManager.HomeVariable, Path.Combine(engine.Folder, "home"));
+        try
+        {
+            var cache = engine.Resolve<IPackagesCache>();
+
+            var installed = Assert.Single(await cache.GetInstalledPackagesAsync(CancellationToken.None));
+            var available = Assert.Single(await cache.GetAvailablePackagesAsync(CancellationToken.None));
+
+            Assert.Equal(("acme-tool", "1.2.10"), (installed.PackageName, installed.Version));
+            var relationship = Assert.Single(installed.PackageRelationships);
+            Assert.Equal((Relation.Depends, "acme-base", "1.0.0"), (relationship.Relation, relationship.PackageName, relationship.Version));
+            Assert.Equal(("acme-lib", "windows_x64"), (available.PackageName, available.Architecture));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(PackageManager.HomeVariable, previousHome);
+        }
+    }
+
+    [Fact]
+    public void VersionsCompareByNumberNotText()
+    {
+        using var engine = new EngineFixture();
+        var wrapper = engine.Resolve<IPackageManagerWrapper<IPackage, IFeed>>();
+
+        Assert.True(wrapper.CompareVersions("1.2.10", NIPkgCompareOperatorType.NIPKG_STRICTLY_LATER, "1.2.9"));
+        Assert.False(wrapper.CompareVersions("1.2.9", NIPkgCompareOperatorType.NIPKG_LATER_OR_EQUAL, "1.2.10"));
+    }
+
+    [Fact]
+    public async Task CopyingAPackageNoFeedHoldsFailsWithCannotFindPackage()
+    {
+        using var engine = new EngineFixture();
+        var wrapper = engine.Resolve<IPackageManagerWrapper<IPackage, IFeed>>();
+
+        var ex = await Assert.ThrowsAsync<DetailedException>(() =>
+            wrapper.CopyPackageFilesFromLocalCacheAsync(new[] { "acme-missing>=1.0" }, Path.Combine(engine.Folder, "out"), CancellationToken.None));
+
+        Assert.Equal(MessageMetadata.CannotFindPackageDependency, ex.MessageMetadata);
+    }
+}
