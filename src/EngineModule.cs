@@ -154,7 +154,14 @@ namespace NationalInstruments.PackageBuilder.Engine
             // Property injection with circular dependencies allowed lets the plugin manager
             // reference services that themselves depend on it. Those properties are only filled in
             // after construction, so they are not available inside its constructor.
-            builder.RegisterType<PluginCompositionContainer>().As<IPluginCompositionContainer>().SingleInstance();
+            // Plugins are found once, as the container is built, so the modules they export are
+            // registered beside the engine's own services.
+            var pluginCompositionContainer = new PluginCompositionContainer();
+            builder.RegisterInstance(pluginCompositionContainer).As<IPluginCompositionContainer>();
+            foreach (var pluginModule in pluginCompositionContainer.PluginModules)
+            {
+                builder.RegisterModule(pluginModule);
+            }
             builder.RegisterType<PluginManager>().As<IPluginManager>().SingleInstance().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies);
 
             builder.RegisterType<ProcessingStager>().As<IProcessingStager>().SingleInstance();

@@ -1,3 +1,4 @@
+using Autofac;
 using Autofac.Features.Indexed;
 using NationalInstruments.PackageBuilder.Engine.Models;
 using NationalInstruments.PackageBuilder.Engine.Tests.Plugin;
@@ -27,6 +28,7 @@ public class PluginTests
 
         Assert.Contains(solution.SourceItems, item => item.AbsolutePath == dependency);
         Assert.Equal(new[] { "Initialize", "Analyze", "PreStage", "PostStage" }, Plugin(engine).Calls);
+        Assert.Equal("from the test plugin module", engine.Container.ResolveNamed<string>("TestPlugin"));
     }
 
     [Fact]

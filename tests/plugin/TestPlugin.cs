@@ -84,3 +84,10 @@ public class TestPlugin : IPlugin, IAnalysisRule<IDistributionGroup>
     public void UpdateArchitecture(IList<IConfigurationOptionValue> optionValues, IPackage package, IEnumerable<IRequiredTargetMove> requiredMoves) { }
     public void Dispose() { }
 }
+
+/// <summary>Registers a value the tests resolve, to show the engine takes in plugin modules.</summary>
+[Export(typeof(IPluginModule))]
+public class TestPluginModule : Module, IPluginModule
+{
+    protected override void Load(ContainerBuilder builder) => builder.RegisterInstance("from the test plugin module").Named<string>("TestPlugin");
+}
