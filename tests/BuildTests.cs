@@ -1,3 +1,6 @@
+using System.Formats.Tar;
+using System.IO.Compression;
+using System.Text;
 using Autofac.Features.Indexed;
 using NationalInstruments.PackageBuilder.Engine.Models;
 using NationalInstruments.PackageBuilder.ErrorCodes;
@@ -26,6 +29,33 @@ public class BuildTests
         var item = engine.Resolve<Func<ISourceItem, string, IDistributionFileItem>>()(sourceItem, Path.Combine("[ProgramData]", "Acme", name));
         item.MoveToDistribution(distribution);
         return item;
+    }
+
+    /// <summary>
+    /// The files in a package's data.tar.gz, by path, with their text. A package file is an ar
+    /// archive: an 8-byte magic, then members each behind a 60-byte header whose size field
+    /// starts at 48.
+    /// </summary>
+    private static Dictionary<string, string> DataOfPackageFile(string packageFile)
+    {
+        var bytes = File.ReadAllBytes(packageFile);
+        var offset = 8;
+        while (Encoding.ASCII.GetString(bytes, offset, 16).Trim().TrimEnd('/') != "data.tar.gz")
+        {
+            offset += 60 + int.Parse(Encoding.ASCII.GetString(bytes, offset + 48, 10));
+            offset += offset % 2;
+        }
+        var size = int.Parse(Encoding.ASCII.GetString(bytes, offset + 48, 10));
+        using var tar = new TarReader(new GZipStream(new MemoryStream(bytes, offset + 60, size), CompressionMode.Decompress));
+        var files = new Dictionary<string, string>();
+        for (var entry = tar.GetNextEntry(); entry != null; entry = tar.GetNextEntry())
+        {
+            if (entry.DataStream != null)
+            {
+                files[Path.GetRelativePath(".", entry.Name)] = new StreamReader(entry.DataStream).ReadToEnd();
+            }
+        }
+        return files;
     }
 
     [Fact]
@@ -75,12 +105,11 @@ public class BuildTests
         var fileName = "acme-demo_1.0.0.0_windows_all.nipkg";
         var built = await engine.Resolve<IPackageManagerWrapper<IPackage, IFeed>>().GetPackageMetadataFromFileAsync(Path.Combine(engine.Folder, "Packages", fileName), None);
         Assert.Equal(("acme-demo", "1.0.0.0", "windows_all", "Acme demo"), (built.PackageName, built.Version, built.Architecture, built.Synopsis));
-        var data = Path.Combine(engine.Folder, "Packages", "Acme Demo", "data");
-        Assert.True(File.Exists(Path.Combine(data, "ProgramData", "Acme", "readme.txt")));
-        Assert.True(File.Exists(Path.Combine(data, "ProgramData", "Acme", "tool.exe")));
-        var instructions = File.ReadAllText(Path.Combine(data, "instructions"));
-        Assert.Contains("tool.exe", instructions);
-        Assert.Contains("Readme.lnk", instructions);
+        var data = DataOfPackageFile(Path.Combine(engine.Folder, "Packages", fileName));
+        Assert.Equal("readme.txt", data[Path.Combine("ProgramData", "Acme", "readme.txt")]);
+        Assert.Equal("tool.exe", data[Path.Combine("ProgramData", "Acme", "tool.exe")]);
+        Assert.Contains("tool.exe", data["instructions"]);
+        Assert.Contains("Readme.lnk", data["instructions"]);
         Assert.True(File.Exists(Path.Combine(engine.Folder, "SourceDistributions", "Acme Source", "ProgramData", "Acme", "notes.txt")));
         Assert.True(File.Exists(Path.Combine(engine.Folder, "LocalRepositories", "Repo", fileName)));
         Assert.Contains("Package: acme-demo", File.ReadAllText(Path.Combine(engine.Folder, "LocalRepositories", "Repo", "Packages")));

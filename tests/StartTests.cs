@@ -30,6 +30,8 @@ public class StartTests
         var log = File.ReadAllText(internalLog);
         Assert.Contains(PublicStrings.SystemSummary, log);
         Assert.Contains(PublicStrings.SolutionOpened.FormatUserText(solutionFile), log);
+        var solutionLog = File.ReadAllText(Path.Combine(Path.GetDirectoryName(solutionFile), "log-" + PublicStrings.NewSolutionName + ".txt"));
+        Assert.Contains(UserInitiatedActionConverter.GetAction(UserInitiatedAction.Analyze), solutionLog);
         Assert.Equal((int)ExitCode.SolutionLoadError, Start(solutionFile + ".missing", "Analyze", "--overrideInternalLogFilePath=" + internalLog));
         Assert.Contains(PublicStrings.SolutionOpenFailedCli, File.ReadAllText(internalLog));
         Assert.Equal((int)ExitCode.CommandLineError, Start(solutionFile, "Unknown", "--overrideInternalLogFilePath=" + internalLog));
