@@ -55,7 +55,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                         var processingStageDirectory = _directoryManager.GetStageDirectoryFullPath(distributionGroup);
                         foreach (var distribution in distributions)
                         {
-                            // A lone distribution outside TestStand mode was processing-staged
+                            // A lone distribution with TestStandMode off was processing-staged
                             // straight into its data directory, so it has nothing to copy.
                             distribution.SkipStaging = processingStageDirectory.PathEquals(_directoryManager.GetStageDataDirectoryFullPath(distribution));
                             await DoAsync(distribution, Operation.Build, token);
