@@ -37,6 +37,24 @@ public class PackageManagerTests
     }
 
     [Fact]
+    public async Task StagedFolderPacksIntoAPackageWhoseControlReadsBackEqual()
+    {
+        using var engine = new EngineFixture();
+        var stage = Path.Combine(engine.Folder, "stage");
+        engine.WriteFile(Path.Combine("stage", "debian-binary"), "2.0\n");
+        engine.WriteFile(Path.Combine("stage", "control", "control"), "Package: acme-app\nVersion: 1.0.0.3\nArchitecture: windows_x64\nDepends: acme-base (>= 1.2.0)");
+        engine.WriteFile(Path.Combine("stage", "data", "ProgramData", "app.txt"));
+        var wrapper = engine.Resolve<IPackageManagerWrapper<IPackage, IFeed>>();
+
+        await wrapper.PackPackageAsync(null, stage, engine.Folder, CancellationToken.None);
+        var package = await wrapper.GetPackageMetadataFromFileAsync(Path.Combine(engine.Folder, "acme-app_1.0.0.3_windows_x64.nipkg"), CancellationToken.None);
+
+        Assert.Equal(("acme-app", "1.0.0.3", "windows_x64"), (package.PackageName, package.Version, package.Architecture));
+        var depends = Assert.Single(package.PackageRelationships);
+        Assert.Equal((Relation.Depends, "acme-base", Constraint.LaterOrEqual, "1.2.0"), (depends.Relation, depends.PackageName, depends.Constraint, depends.Version));
+    }
+
+    [Fact]
     public void VersionsCompareByNumberNotText()
     {
         using var engine = new EngineFixture();
