@@ -39,13 +39,19 @@ async Task<ExitCode> RunAsync(string[] positional)
     }
     container.Resolve<IPluginManager>();
     var solutionProvider = container.Resolve<ISolutionProvider>();
+    // A missing or invalid path throws; an unreadable file gives a failed result.
+    string failureMessage;
     try
     {
-        await solutionProvider.TryLoadSolutionAsync(Path.GetFullPath(positional[0]));
+        failureMessage = (await solutionProvider.TryLoadSolutionAsync(Path.GetFullPath(positional[0]))).FailureMessage;
     }
-    catch (Exception ex) when (ex is IOException || ex is ArgumentException || ex is System.Runtime.Serialization.SerializationException || ex is System.Xml.XmlException)
+    catch (Exception ex) when (ex is IOException || ex is ArgumentException)
     {
-        logger.Error(PublicStrings.SolutionOpenFailedCli, Operation.None, Duration.Transient, (int)ExitCode.SolutionLoadError, ex: ex);
+        failureMessage = ex.Message;
+    }
+    if (solutionProvider.Solution == null)
+    {
+        logger.Error(PublicStrings.SolutionOpenFailedCli, Operation.None, Duration.Transient, (int)ExitCode.SolutionLoadError, logDetails: LogDetails.CreateString(failureMessage));
         return ExitCode.SolutionLoadError;
     }
 

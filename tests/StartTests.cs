@@ -34,6 +34,8 @@ public class StartTests
         Assert.Contains(UserInitiatedActionConverter.GetAction(UserInitiatedAction.Analyze), solutionLog);
         Assert.Equal((int)ExitCode.SolutionLoadError, Start(solutionFile + ".missing", "Analyze", "--overrideInternalLogFilePath=" + internalLog));
         Assert.Contains(PublicStrings.SolutionOpenFailedCli, File.ReadAllText(internalLog));
+        File.WriteAllText(solutionFile + ".bad", "not a solution");
+        Assert.Equal((int)ExitCode.SolutionLoadError, Start(solutionFile + ".bad", "Analyze", "--overrideInternalLogFilePath=" + internalLog));
         Assert.Equal((int)ExitCode.CommandLineError, Start(solutionFile, "Unknown", "--overrideInternalLogFilePath=" + internalLog));
     }
 
