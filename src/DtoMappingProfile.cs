@@ -257,6 +257,9 @@ namespace NationalInstruments.PackageBuilder.Engine
                     );
                 })
             ;
+            // The product's runtime type would otherwise find the abstract IProduct map first.
+            CreateMap<OnDiskInstallerProduct, OnDiskInstallerProductDto>()
+                .IncludeBase<IOnDiskInstallerProduct, OnDiskInstallerProductDto>();
 
             //  e.g. CustomExecute
             //

@@ -21,8 +21,9 @@ namespace NationalInstruments.PackageBuilder.Engine
         {
             // The longest physical path is tried first, so nested roots win. For example, with
             // "C:\A" and "C:\A\B", the path "C:\A\B\f" maps to "C:\A\B". The match is a plain
-            // case-insensitive prefix test, so "C:\AB" also matches "C:\A".
-            var orderedRootDirs = RootDirectories.OrderByDescending(x => x.PhysicalPath.Length);
+            // case-insensitive prefix test, so "C:\AB" also matches "C:\A". A root with no
+            // physical path on this machine matches nothing.
+            var orderedRootDirs = RootDirectories.Where(x => !string.IsNullOrEmpty(x.PhysicalPath)).OrderByDescending(x => x.PhysicalPath.Length);
             foreach (var rootDir in orderedRootDirs)
             {
                 var canIgnore = directoriesToIgnore != null && directoriesToIgnore.Contains(rootDir);

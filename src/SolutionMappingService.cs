@@ -77,6 +77,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             solution.SaveLocation = dto.SaveLocation;
             solution.TestStandMode = dto.TestStandMode;
             _packageManagerWrapper.ResetState();
+            _cannotFindPackageDependencyMessages.Clear();
             // This needs to take PluginConfigurationOptions into account when parsing source items
             // so the solution must be hydrated before hydrating source items.
             HydrateSolution(dto, solution, warnings);

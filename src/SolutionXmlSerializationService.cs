@@ -64,8 +64,9 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         public void ExportSchema(string filePath)
         {
-            // Disposing the file stream here closes it once all schemas are written.
-            using (var fileStream = NiLongPathFile.OpenWrite(filePath))
+            // The file is replaced, not overwritten in place; disposing the stream closes it once
+            // all schemas are written.
+            using (var fileStream = NiLongPathFile.Open(filePath, FileMode.Create, FileAccess.Write))
             {
                 ExportSchema(fileStream);
             }

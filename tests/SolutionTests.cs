@@ -44,6 +44,8 @@ public class SolutionTests
         var input = (await solution.AddDiscoverableItemsAsync(new[] { engine.WriteFile(Path.Combine("in", "readme.txt")) }, CancellationToken.None)).Single();
         var package = (IPackage)NewDistribution<IPackage>(engine, solution, "Tool");
         package.PackageName = "acme-tool";
+        package.OutputDirectory = Path.Combine(engine.Folder, "out");
+        package.AddPackageRelationship(engine.Resolve<IMapper>().Map<IPackageRelationship>("acme-missing (>= 1.0.0)"));
         solution.AddDistribution(package);
         solution.AddDistribution(NewDistribution<ISourceDistribution>(engine, solution, "Sources"));
         solution.AddDistribution(NewDistribution<ISourceDistribution>(engine, solution, "Docs"));
@@ -55,6 +57,8 @@ public class SolutionTests
         solution.Feeds.Add(installer);
         feed.AddProduct(NewProduct<LocalFeed>(engine, package));
         installer.AddProduct(NewProduct<PackageInstaller>(engine, package));
+        var onDisk = Path.GetDirectoryName(engine.WriteFile(Path.Combine("extra", "Install.exe")));
+        installer.AddProduct(engine.Resolve<Func<string, IOnDiskInstallerProduct>>()(onDisk));
         var path = Path.Combine(engine.Folder, "demo.pbs");
 
         Assert.True(provider.TrySaveSolution(path, out var failure), failure);
@@ -66,31 +70,42 @@ public class SolutionTests
         Assert.Equal(new[] { "Tool", "Sources", "Docs" }, loaded.Distributions.Select(d => d.Name));
         var loadedPackage = Assert.IsAssignableFrom<IPackage>(loaded.Distributions[0]);
         Assert.Equal(("Tool", "acme-tool"), (loadedPackage.Name, loadedPackage.PackageName));
+        Assert.Equal(package.OutputDirectory, engine.Resolve<IDirectoryManager>().GetOutputDirectoryFullPath(loadedPackage));
+        Assert.Contains("references the missing package 'acme-missing'", engine.LogText);
         var item = Assert.Single(loadedPackage.DistributionItems);
         Assert.Equal((destination, true, input.AbsolutePath), (item.DestinationRelativePath, item.Connected, item.SourceItem.AbsolutePath));
         Assert.Equal(loaded.Distributions, loaded.DistributionGroups.Select(g => Assert.Single(g.Distributions)));
         Assert.Equal(new[] { "Repo", "Installer" }, loaded.Feeds.Select(f => f.Name));
         Assert.Equal(new[] { typeof(LocalFeed), typeof(PackageInstaller) }, loaded.Feeds.Select(f => f.GetType()));
-        Assert.All(loaded.Feeds, f => Assert.Same(loadedPackage, Assert.IsAssignableFrom<IPackageProduct>(Assert.Single(f.Products)).Package));
+        Assert.All(loaded.Feeds, f => Assert.Same(loadedPackage, Assert.IsAssignableFrom<IPackageProduct>(f.Products.First()).Package));
+        Assert.Equal(onDisk, Assert.IsAssignableFrom<IOnDiskInstallerProduct>(Assert.Single(loaded.Feeds[1].Products.Skip(1))).Path);
 
         File.WriteAllText(path, File.ReadAllText(path).Replace("[ProgramData]", "[Nowhere]"));
         result = await provider.TryLoadSolutionAsync(path);
 
         Assert.Contains(result.Warnings, w => w.Contains("[Nowhere]"));
         Assert.Empty(provider.Solution.Distributions[0].DistributionItems);
+
+        var other = Path.Combine(engine.Folder, "other.pbs");
+        NewSolution(engine);
+        Assert.True(provider.TrySaveSolution(other, out _));
+        var logged = engine.Logger.LogEntries.Count;
+        await provider.TryLoadSolutionAsync(other);
+        Assert.DoesNotContain(engine.Logger.LogEntries.Skip(logged), e => e.ToString().Contains("acme-missing"));
     }
 
     [Fact]
     public void ExportedSchemaDescribesSolutionAndPackage()
     {
         using var engine = new EngineFixture();
-        var path = Path.Combine(engine.Folder, "solution.xsd");
+        var path = engine.WriteFile("solution.xsd", new string('x', 1 << 20));
 
         engine.Resolve<ISolutionXmlSerializationService>().ExportSchema(path);
 
         var schema = File.ReadAllText(path);
         Assert.Contains("complexType name=\"Solution\"", schema);
         Assert.Contains("complexType name=\"Package\"", schema);
+        Assert.Equal("schema", System.Xml.Linq.XDocument.Load(path).Root.Name.LocalName);
     }
 
     [Fact]
