@@ -82,8 +82,18 @@ namespace NationalInstruments.PackageBuilder.Engine
                 .ToArray();
 
             var reconnecteds = new List<ReconnectionData>();
-            foreach (var newDependentItem in reconnectionData.NewItem.NonMissingDependencies)
+            // A dependent that matches nothing, such as a folder, is searched in turn for
+            // dependents, still compared relative to the same old and new items.
+            var newDependentItems = new Queue<ISourceItem>(reconnectionData.NewItem.NonMissingDependencies);
+            var visitedItems = new HashSet<ISourceItem>();
+            while (newDependentItems.Count > 0)
             {
+                var newDependentItem = newDependentItems.Dequeue();
+                if (!visitedItems.Add(newDependentItem))
+                {
+                    continue;
+                }
+
                 var newDependentItemPathToParent = reconnectionData.NewItem.GetRelativePathTo(newDependentItem);
                 // mappedSources is built once and never pruned, so sibling recursive calls can
                 // still see items removed from availableDistributionItems. Only the deeper call
@@ -91,6 +101,13 @@ namespace NationalInstruments.PackageBuilder.Engine
                 var matchingDisconnectedItems = mappedSources
                     .Where(x => x.pathToOldItem == newDependentItemPathToParent)
                     .Select(x => x.item);
+                if (!matchingDisconnectedItems.Any())
+                {
+                    foreach (var dependentItem in newDependentItem.NonMissingDependencies)
+                    {
+                        newDependentItems.Enqueue(dependentItem);
+                    }
+                }
                 foreach (var distributionItem in matchingDisconnectedItems.ToArray())
                 {
                     var oldDependentItem = distributionItem.SourceItem;

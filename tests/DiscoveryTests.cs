@@ -71,24 +71,34 @@ public class DiscoveryTests
         var solution = NewSolution(engine);
         var a = engine.WriteFile(Path.Combine("in", "a.txt"));
         var b = engine.WriteFile(Path.Combine("in", "b.txt"));
+        var c = engine.WriteFile(Path.Combine("in", "lib", "c.txt"));
         var folder = Path.Combine(engine.Folder, "in");
         var input = (await solution.AddDiscoverableItemsAsync(new[] { folder }, CancellationToken.None)).Single();
-        var package = AddPackage(engine, solution, Item(solution, a), Item(solution, b));
+        var package = AddPackage(engine, solution, Item(solution, a), Item(solution, b), Item(solution, c));
+        var inUse = Path.Combine(engine.Folder, "other");
+        var undiscoverable = solution.AddUndiscoverableDirectories(new[] { inUse }).Single();
+
+        await solution.ReassignInputItemAsync(input, inUse, CancellationToken.None);
+
+        Assert.Equal(new[] { input, undiscoverable }, solution.InputSourceItems);
+        Assert.Contains(PublicStrings.CannotAddDuplicateDirectories + inUse, engine.LogText);
+        Assert.All(package.DistributionItems, i => Assert.True(i.Connected));
         var moved = Path.Combine(engine.Folder, "moved", "in");
         Directory.CreateDirectory(Path.GetDirectoryName(moved));
         Directory.Move(folder, moved);
         solution.UpdateConnections(Item(solution, a));
         solution.UpdateConnections(Item(solution, b));
-        Assert.Equal(2, solution.GetDisconnectedDistributionItems().Count());
+        solution.UpdateConnections(Item(solution, c));
+        Assert.Equal(3, solution.GetDisconnectedDistributionItems().Count());
 
         await solution.ReassignInputItemAsync(input, moved, CancellationToken.None);
 
         Assert.Empty(solution.GetDisconnectedDistributionItems());
         Assert.Equal(
-            new[] { Path.Combine(moved, "a.txt"), Path.Combine(moved, "b.txt") },
+            new[] { Path.Combine(moved, "a.txt"), Path.Combine(moved, "b.txt"), Path.Combine(moved, "lib", "c.txt") },
             package.DistributionItems.Select(i => i.SourceItem.AbsolutePath).OrderBy(p => p));
-        Assert.Equal(moved, Assert.Single(solution.InputSourceItems).AbsolutePath);
-        Assert.Contains("Discovery automatically reconnected 2 distribution items.", engine.LogText);
+        Assert.Equal(moved, solution.InputSourceItems[0].AbsolutePath);
+        Assert.Contains("Discovery automatically reconnected 3 distribution items.", engine.LogText);
     }
 
     [Fact]

@@ -252,12 +252,16 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
             // IndexOf gives -1 when oldItem is not an input item, and inserting at -1 throws.
             var index = InputSourceItems.IndexOf(oldItem);
 
-            // AddDiscoverableItemAsync can yield null when the path is already used by a
+            // AddDiscoverableItemAsync yields null when the path is already used by a
             // non-discoverable item, and AddUndiscoverableDirectory yields null when the path is
-            // already present.
+            // already present; the refusal is logged and the old item stays as it was.
             var newItem = oldItem.IsDiscoverable
                 ? await AddDiscoverableItemAsync(path, token, index)
                 : AddUndiscoverableDirectory(path, index);
+            if (newItem == null)
+            {
+                return;
+            }
 
             // Builder reconnection runs before the disconnected list is gathered, so items it
             // reconnects are not offered to the reconnector again.
@@ -316,7 +320,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         /// </summary>
         private async Task<ISourceItem> AddDiscoverableItemAsync(string path, CancellationToken token, int? index = null)
         {
-            return (await AddDiscoverableItemsAsync(new[] { path }, token, index)).FirstOrDefault();
+            return (await AddDiscoverableItemsAsync(new[] { path }, token, index))?.FirstOrDefault();
         }
 
         private ISourceItem AddUndiscoverableDirectory(string path, int? index = null)
