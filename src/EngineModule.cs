@@ -242,7 +242,17 @@ namespace NationalInstruments.PackageBuilder.Engine
             builder.RegisterType<PackageManagerWrapper<IPackage, IFeed>>().As<IPackageManagerWrapper<IPackage, IFeed>>().SingleInstance();
 
             builder.RegisterType<PackagesCache>().As<IPackagesCache>().SingleInstance();
-            builder.Register<PackagesCache.GetInstalledPackages>(c => c.Resolve<IPackageManagerWrapper<IPackage, IFeed>>().GetInstalledPackagesAsync);
+            // The cache calls this only after it is cleared, so the wrapper's installed list is
+            // read again from the package manager.
+            builder.Register<PackagesCache.GetInstalledPackages>(c =>
+            {
+                var wrapper = c.Resolve<IPackageManagerWrapper<IPackage, IFeed>>();
+                return token =>
+                {
+                    wrapper.ResetState();
+                    return wrapper.GetInstalledPackagesAsync(token);
+                };
+            });
             builder.Register<PackagesCache.GetAvailablePackages>(c => c.Resolve<IPackageManagerWrapper<IPackage, IFeed>>().GetAvailablePackagesAsync);
             builder.RegisterType<DiscoveryService>().As<IDiscoveryService>();
             builder.RegisterType<PropertyValidator>().As<IPropertyValidator>();

@@ -176,7 +176,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             // Walks only through in-solution packages, expanding their included relations, and
             // keeps the external leaves; those are pinned with "=" because they are the versions
             // the solution was built against.
-            return package.PackageRelationships
+            return GetIncludedPackageRelationships(package, includedPackageRelations)
                 .GetUniqueTreeNodes(pr =>
                     SolutionContainsPackage(pr.Package)
                         ? GetIncludedPackageRelationships(pr.Package, includedPackageRelations)

@@ -380,10 +380,10 @@ namespace NationalInstruments.PackageBuilder.Engine
         {
             // Only housekeep internal log files when the IFileSystemAccessor is initialized.
             // The internal file system accesor is initialized before staring any logging.
-            if (_fileSystemAccessor != null)
+            // The folder is the one set in StartInternalLogging; if that call could not make it,
+            // there is nothing to prune.
+            if (_fileSystemAccessor != null && _fileSystemAccessor.DirectoryExists(InternalLogFolderPath))
             {
-                // The folder is the one set in StartInternalLogging. If that call failed before
-                // setting it, the folder may be null.
                 var fileNames = _fileSystemAccessor.GetFiles(InternalLogFolderPath);
                 if (fileNames.Length > MaxNumInternalLogFiles)
                 {

@@ -44,7 +44,8 @@ namespace NationalInstruments.PackageBuilder.Engine
                         }
                         return packageRelationshipFactory(
                             match.Groups["PackageName"].Value,
-                            match.Groups["Constraint"].Value.GetEnumFromDisplayName<Constraint>(),
+                            // The strict constraints are written ">>" and "<<".
+                            match.Groups["Constraint"].Value.Replace(">>", ">").Replace("<<", "<").GetEnumFromDisplayName<Constraint>(),
                             match.Groups["Version"].Value);
                     });
 

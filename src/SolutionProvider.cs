@@ -63,7 +63,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             }
             if (!NiLongPathFile.Exists(filePath))
             {
-                throw new FileNotFoundException(null, filePath);
+                throw new FileNotFoundException("The solution file was not found: " + filePath, filePath);
             }
 
             if (!skipClose)

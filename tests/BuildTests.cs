@@ -79,6 +79,11 @@ public class BuildTests
         var (solution, package) = NewSolutionWithPackage(engine, "acme-demo");
         var readme = await AddFileAsync(engine, solution, package, "readme.txt");
         await AddFileAsync(engine, solution, package, "tool.exe");
+        var installedExtra = (IPackage)engine.Resolve<IIndex<Type, Func<string, ISolution, IDistribution>>>()[typeof(IPackage)]("Extra", solution);
+        (installedExtra.PackageName, installedExtra.Version) = ("acme-extra", "5.0.0");
+        var recommends = engine.Resolve<AutoMapper.IMapper>().Map<IPackageRelationship>("acme-extra (= 5.0.0)");
+        (recommends.Relation, recommends.Package) = (Relation.Recommends, installedExtra);
+        package.AddPackageRelationship(recommends);
         var customExecute = engine.Resolve<ICustomExecute>();
         customExecute.Root = engine.Resolve<ITargetRootDirectoryMapper>().FindTargetRoot("[ProgramData]");
         customExecute.ExeName = "tool.exe";

@@ -34,6 +34,8 @@ public class StartTests
         Assert.Contains(UserInitiatedActionConverter.GetAction(UserInitiatedAction.Analyze), solutionLog);
         Assert.Equal((int)ExitCode.SolutionLoadError, Start(solutionFile + ".missing", "Analyze", "--overrideInternalLogFilePath=" + internalLog));
         Assert.Contains(PublicStrings.SolutionOpenFailedCli, File.ReadAllText(internalLog));
+        Assert.Contains("The solution file was not found", File.ReadAllText(internalLog));
+        Assert.Equal((int)ExitCode.Success, Start(solutionFile, "Analyze", "--overrideInternalLogFilePath=" + Path.Combine(solutionFile, "internal.log")));
         File.WriteAllText(solutionFile + ".bad", "not a solution");
         Assert.Equal((int)ExitCode.SolutionLoadError, Start(solutionFile + ".bad", "Analyze", "--overrideInternalLogFilePath=" + internalLog));
         Assert.Equal((int)ExitCode.CommandLineError, Start(solutionFile, "Unknown", "--overrideInternalLogFilePath=" + internalLog));
