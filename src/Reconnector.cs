@@ -100,15 +100,16 @@ namespace NationalInstruments.PackageBuilder.Engine
                 // gets the reduced list.
                 var matchingDisconnectedItems = mappedSources
                     .Where(x => x.pathToOldItem == newDependentItemPathToParent)
-                    .Select(x => x.item);
-                if (!matchingDisconnectedItems.Any())
+                    .Select(x => x.item)
+                    .ToArray();
+                if (matchingDisconnectedItems.Length == 0)
                 {
                     foreach (var dependentItem in newDependentItem.NonMissingDependencies)
                     {
                         newDependentItems.Enqueue(dependentItem);
                     }
                 }
-                foreach (var distributionItem in matchingDisconnectedItems.ToArray())
+                foreach (var distributionItem in matchingDisconnectedItems)
                 {
                     var oldDependentItem = distributionItem.SourceItem;
                     distributionItem.Reconnect(newDependentItem);
