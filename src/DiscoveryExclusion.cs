@@ -11,21 +11,21 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// </summary>
     public class DiscoveryExclusion : IDiscoveryExclusion
     {
-        private readonly IExclusionInfo _exclusionInfo;
+        private readonly ExclusionInfo _exclusionInfo;
         private bool _defaultMatchesLoaded;
 
-        public DiscoveryExclusion(IExclusionInfo exclusionInfo)
+        public DiscoveryExclusion(ExclusionInfo exclusionInfo)
         {
             _exclusionInfo = exclusionInfo;
         }
 
         public void Exclude(IEnumerable<ISourceItem> inputItem, CancellationToken token)
         {
-            // Loaded on first use, when the plugins that add default exclusions are known. Loading
-            // again would add every default a second time.
+            // Added on first use, when the plugins that add default exclusions are known, beside
+            // the rules a caller added. Adding again would add every default a second time.
             if (!_defaultMatchesLoaded)
             {
-                _exclusionInfo.LoadDefaultMatches();
+                _exclusionInfo.AddDefaultMatches();
                 _defaultMatchesLoaded = true;
             }
 

@@ -173,20 +173,24 @@ namespace NationalInstruments.PackageBuilder.Engine
             }
         }
 
-        /// <summary>
-        /// Only exclusions are cleared; inclusions stay in place.
-        /// </summary>
         public void ClearMatches()
         {
             _pathExclusions.Clear();
+            _pathInclusions.Clear();
             _companyProductExclusions.Clear();
+            _companyProductInclusions.Clear();
+        }
+
+        public void LoadDefaultMatches()
+        {
+            ClearMatches();
+            AddDefaultMatches();
         }
 
         /// <summary>
-        /// Calling this more than once adds the default entries again, because the lists are never
-        /// deduplicated.
+        /// Adds the defaults beside the current rules.
         /// </summary>
-        public void LoadDefaultMatches()
+        public void AddDefaultMatches()
         {
             // Exclusions
             AddPathMatches(DefaultPathExclusions, exclude: true);

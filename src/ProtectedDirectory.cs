@@ -17,9 +17,10 @@ namespace NationalInstruments.PackageBuilder.Engine
             {
                 protectedDirPath = Path.Substring(0, Path.Length - 1);
             }
-            // This is a prefix test, so a path such as "C:\DirOther" also counts as protected
-            // under "C:\Dir".
-            return distributionItemPath.PathStartsWith(protectedDirPath);
+            // The folder and what lies below it are protected, not a sibling such as "C:\DirOther".
+            return distributionItemPath.PathEquals(protectedDirPath)
+                || distributionItemPath.PathStartsWith(protectedDirPath + NiLongPath.DirectorySeparatorChar)
+                || distributionItemPath.PathStartsWith(protectedDirPath + NiLongPath.AltDirectorySeparatorChar);
         }
 
         public string ExportString => Path;

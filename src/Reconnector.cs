@@ -95,11 +95,10 @@ namespace NationalInstruments.PackageBuilder.Engine
                 }
 
                 var newDependentItemPathToParent = reconnectionData.NewItem.GetRelativePathTo(newDependentItem);
-                // mappedSources is built once and never pruned, so sibling recursive calls can
-                // still see items removed from availableDistributionItems. Only the deeper call
-                // gets the reduced list.
+                // mappedSources is built once, so an item reconnected here or in a deeper call is
+                // left out by its connection.
                 var matchingDisconnectedItems = mappedSources
-                    .Where(x => x.pathToOldItem == newDependentItemPathToParent)
+                    .Where(x => !x.item.Connected && x.pathToOldItem == newDependentItemPathToParent)
                     .Select(x => x.item)
                     .ToArray();
                 if (matchingDisconnectedItems.Length == 0)

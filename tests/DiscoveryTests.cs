@@ -43,6 +43,17 @@ public class DiscoveryTests
         Assert.Contains(b, Item(solution, Path.GetDirectoryName(b)).DependentItems.Select(i => i.AbsolutePath));
         Assert.Contains(a, Item(solution, folder).DependentItems.Select(i => i.AbsolutePath));
         Assert.Contains("Discovery found 3 new dependencies.", engine.LogText);
+
+        var inserted = new[] { "p.txt", "q.txt", "r.txt" }.Select(n => engine.WriteFile(n)).ToArray();
+        await solution.AddDiscoverableItemsAsync(inserted, CancellationToken.None, 0);
+        Assert.Equal(inserted.Append(folder), solution.InputSourceItems.Select(i => i.AbsolutePath));
+        // A batch refused by an undiscoverable input leaves the inputs as they were.
+        var undiscoverable = Path.Combine(engine.Folder, "d");
+        solution.AddUndiscoverableDirectories(new[] { undiscoverable });
+        var before = solution.InputSourceItems.ToList();
+        engine.WriteFile(Path.Combine("f", "x.txt"));
+        Assert.Null(await solution.AddDiscoverableItemsAsync(new[] { Path.Combine(engine.Folder, "f"), undiscoverable }, CancellationToken.None));
+        Assert.Equal(before, solution.InputSourceItems);
     }
 
     [Fact]
@@ -53,7 +64,8 @@ public class DiscoveryTests
         engine.WriteFile(Path.Combine("in", "a.txt"));
         var folder = Path.Combine(engine.Folder, "in");
 
-        var item = solution.AddUndiscoverableDirectories(new[] { folder }).Single();
+        solution.AddUndiscoverableDirectories(new[] { folder });
+        var item = solution.InputSourceItems.Single();
         var again = solution.AddUndiscoverableDirectories(new[] { folder }).Single();
 
         Assert.False(item.IsDiscoverable);
@@ -69,8 +81,10 @@ public class DiscoveryTests
     {
         using var engine = new EngineFixture();
         var solution = NewSolution(engine);
-        var a = engine.WriteFile(Path.Combine("in", "a.txt"));
-        var b = engine.WriteFile(Path.Combine("in", "b.txt"));
+        // main depends on a and b, and a on b too: b is reconnected once.
+        engine.WriteFile(Path.Combine("in", "main.hplug"), "a.hplug\n" + Path.Combine("lib", "b.txt"));
+        var a = engine.WriteFile(Path.Combine("in", "a.hplug"), Path.Combine("lib", "b.txt"));
+        var b = engine.WriteFile(Path.Combine("in", "lib", "b.txt"));
         var c = engine.WriteFile(Path.Combine("in", "lib", "c.txt"));
         var folder = Path.Combine(engine.Folder, "in");
         var input = (await solution.AddDiscoverableItemsAsync(new[] { folder }, CancellationToken.None)).Single();
@@ -95,7 +109,7 @@ public class DiscoveryTests
 
         Assert.Empty(solution.GetDisconnectedDistributionItems());
         Assert.Equal(
-            new[] { Path.Combine(moved, "a.txt"), Path.Combine(moved, "b.txt"), Path.Combine(moved, "lib", "c.txt") },
+            new[] { Path.Combine(moved, "a.hplug"), Path.Combine(moved, "lib", "b.txt"), Path.Combine(moved, "lib", "c.txt") },
             package.DistributionItems.Select(i => i.SourceItem.AbsolutePath).OrderBy(p => p));
         Assert.Equal(moved, solution.InputSourceItems[0].AbsolutePath);
         Assert.Contains("Discovery automatically reconnected 3 distribution items.", engine.LogText);
@@ -163,5 +177,16 @@ public class DiscoveryTests
         Assert.Equal("skipped", lines[1]);
         // Discovery loaded the defaults into the same rules the caller added to.
         Assert.Contains("Microsoft, Office", lines);
+
+        // Loading the defaults replaces every rule, inclusions too, and twice gives one copy.
+        exclusions.AddPathMatch("mine_", exclude: false);
+        exclusions.LoadDefaultMatches();
+        exclusions.LoadDefaultMatches();
+        writer = new StringWriter();
+        exclusions.SaveMatchStrings(writer);
+        lines = writer.ToString().Split(Environment.NewLine);
+        Assert.DoesNotContain("skipped", lines);
+        Assert.DoesNotContain("mine_", lines);
+        Assert.Single(lines, "Microsoft, Office");
     }
 }

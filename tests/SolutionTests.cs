@@ -199,6 +199,7 @@ public class SolutionTests
         var drops = engine.Resolve<IDropBehaviorOverrides>();
         Assert.True(drops.AllowDrop(directory.DestinationRelativePath));
         Assert.False(drops.AllowDrop(Path.Combine(root.LogicalName, "Protected", "a.txt")));
+        Assert.True(drops.AllowDrop(Path.Combine(root.LogicalName, "ProtectedOther", "a.txt")));
     }
 
     [Fact]

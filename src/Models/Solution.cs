@@ -152,29 +152,33 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 
         /// <summary>
         /// Returns null, not an empty list, if any path matches an existing non-discoverable input
-        /// item; paths already handled in that call stay inserted but are not discovered. Paths
-        /// already present are reused rather than duplicated.
+        /// item; a refused batch inserts nothing. Paths already present are reused rather than
+        /// duplicated.
         /// </summary>
         public async Task<IEnumerable<ISourceItem>> AddDiscoverableItemsAsync(IEnumerable<string> paths, CancellationToken token, int? index = null)
         {
-            var newInputItems = new List<ISourceItem>();
+            paths = paths.ToList();
             foreach (var path in paths)
             {
-                // Throws DiscoveryException before anything is inserted for this path, so an
-                // invalid path aborts the remaining paths too.
+                // Throws DiscoveryException before anything is inserted, so an invalid path
+                // aborts the whole batch.
                 ThrowIfFileCannotBeTopLevel(path);
-
-                // Only logged; an unsupported file is still added as an input item.
-                if (!_pluginManager.IsFileSupportedByNonFailedPlugin(path))
-                {
-                    _logger.Internal("No support found for: '{0}'"
-                        .FormatUserText(path));
-                }
 
                 if (AnyNonDiscoverableInputItems(path))
                 {
                     LogExistingDirectory(path);
                     return null;
+                }
+            }
+
+            var newInputItems = new List<ISourceItem>();
+            foreach (var path in paths)
+            {
+                // Only logged; an unsupported file is still added as an input item.
+                if (!_pluginManager.IsFileSupportedByNonFailedPlugin(path))
+                {
+                    _logger.Internal("No support found for: '{0}'"
+                        .FormatUserText(path));
                 }
 
                 if (AnyInputSourceItems(path))
@@ -185,9 +189,8 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
                 else
                 {
                     var item = CreateDiscoverableItem(path);
-                    // With an index, several paths are all inserted at that same index, so they
-                    // end up in reverse order.
-                    InsertInputSourceItem(item, index);
+                    // With an index, the paths are inserted one after another, in their order.
+                    InsertInputSourceItem(item, index++);
                     newInputItems.Add(item);
                 }
             }
@@ -205,7 +208,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
             // callers can receive null items.
             return paths.Select(path => AnyInputSourceItems(path)
                 ? LogExistingDirectory(path)
-                : InsertInputSourceItem(_sourceItemCreator.CreateUndiscoverableDirectory(path), index));
+                : InsertInputSourceItem(_sourceItemCreator.CreateUndiscoverableDirectory(path), index)).ToList();
         }
 
         public void DeleteInputItem(ISourceItem itemToDelete)
