@@ -95,8 +95,9 @@ namespace NationalInstruments.PackageBuilder.Engine
                 // it.
                 InternalLogFolderPath = Path.GetDirectoryName(internalLogFilePathProvider.FilePath);
 
-                // Only create the folder if it's not the root
-                if (Path.GetPathRoot(InternalLogFolderPath) != InternalLogFolderPath)
+                // Only create the folder if there is one and it's not the root; a bare file name
+                // is opened in the working directory.
+                if (!string.IsNullOrEmpty(InternalLogFolderPath) && Path.GetPathRoot(InternalLogFolderPath) != InternalLogFolderPath)
                 {
                     fileSystemAccessor.CreateDirectory(InternalLogFolderPath);
                 }
@@ -393,15 +394,13 @@ namespace NationalInstruments.PackageBuilder.Engine
                     // we can sort the array and delete from oldest to newest
                     Array.Sort(fileNames);
 
-                    // Every file in the folder counts toward the limit, but only names containing
-                    // "log-" are deleted.
+                    // Every file in the folder counts toward the limit, but only the engine's own
+                    // log files, whose names start with "log-", are deleted.
                     var userLogFiles = new List<string>(fileNames);
 
                     foreach (string file in userLogFiles)
                     {
-                        // This is a substring match on the full path, so a folder name containing
-                        // "log-" makes every file match.
-                        if (file.Contains(UserLogFilePrefix))
+                        if (Path.GetFileName(file).StartsWith(UserLogFilePrefix, StringComparison.Ordinal))
                         {
                             try
                             {

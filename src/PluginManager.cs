@@ -501,11 +501,10 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <inheritdoc />
         public bool HandlePluginExceptionAndFailPluginIfNecessary(Exception ex, IPlugin plugin, out MessageMetadata failureReason)
         {
-            // The result is always true regardless of the outcome. The failure reason is set only
-            // when the plugin was actually marked failed.
+            // The failure reason is set only when the plugin was actually marked failed.
             var failed = FailPluginIfNecessary(MessageMetadata.ErrorOccurredInSupportComponent, plugin, ex, Operation.None, Duration.Transient, plugin.ProductName);
             failureReason = failed ? MessageMetadata.ErrorOccurredInSupportComponent : null;
-            return true;
+            return failed;
         }
 
         public IEnumerable<Type> GetDtoTypes()
@@ -703,10 +702,9 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         private void LogIfExtensionHandledByMultiplePlugins()
         {
-            // Keys use the default case-sensitive comparer, so extensions that differ only by
-            // letter case are reported as separate entries.
-            var extensionsPlugins = new Dictionary<string, List<string>>(); // Extension : List<plugin name>
-            var extensionMultipleOccurrences = new HashSet<string>();
+            // Extensions are compared ignoring case, as GetPlugin matches them.
+            var extensionsPlugins = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase); // Extension : List<plugin name>
+            var extensionMultipleOccurrences = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (var plugin in _pluginCompositionContainer.Plugins)
             {
                 foreach (var extension in plugin.FileExtensions)
@@ -767,16 +765,21 @@ namespace NationalInstruments.PackageBuilder.Engine
         {
             var configurationOptions = new List<IConfigurationOption>();
 
-            // No try/catch surrounds this loop, so a plugin that throws while returning options
-            // propagates out to the caller.
-            foreach (var plugin in InitializedPlugins)
+            foreach (var plugin in InitializedPlugins.ToArray())
             {
-                var options = GetOptions(plugin, configuration)
-                              ?? new List<IConfigurationOption>();
-                // Options are copied so that callers can change values without touching the
-                // plugin's own defaults.
-                var copyOptions = options.Select(CopyPluginConfigurationOption);
-                configurationOptions.AddRange(copyOptions);
+                try
+                {
+                    var options = GetOptions(plugin, configuration)
+                                  ?? new List<IConfigurationOption>();
+                    // Options are copied so that callers can change values without touching the
+                    // plugin's own defaults.
+                    var copyOptions = options.Select(CopyPluginConfigurationOption);
+                    configurationOptions.AddRange(copyOptions);
+                }
+                catch (Exception ex)
+                {
+                    FailPluginIfNecessary(MessageMetadata.ErrorOccurredInSupportComponent, plugin, ex, Operation.None, Duration.Transient, plugin.ProductName);
+                }
             }
 
             return configurationOptions;

@@ -21,12 +21,15 @@ public sealed class EngineFixture : IDisposable
         SynchronizationContext.SetSynchronizationContext(null);
         Logger = Container.Resolve<ILogger>();
         SynchronizationContext.SetSynchronizationContext(context);
+        StartInternalLogging(Path.Combine(Folder, "internal.log"));
+    }
+
+    public void StartInternalLogging(string path) =>
         Logger.StartInternalLogging(
             Container.Resolve<IFileSystemAccessor>(),
             Container.Resolve<IDirectoryManager>(),
             Container.Resolve<IPackageManagerWrapper<IPackage, IFeed>>(),
-            Container.Resolve<IInternalLogPathProvider>(new NamedParameter("args", new[] { "--overrideInternalLogFilePath=" + Path.Combine(Folder, "internal.log") })));
-    }
+            Container.Resolve<IInternalLogPathProvider>(new NamedParameter("args", new[] { "--overrideInternalLogFilePath=" + path })));
 
     public IContainer Container { get; }
 

@@ -37,6 +37,22 @@ public class EngineServicesTests
         var log = File.ReadAllText(Path.Combine(engine.Folder, "internal.log"));
         Assert.Contains("Internal logging started", log);
         Assert.Contains(PublicStrings.SystemSummary, log);
+
+        // Pruning past the file limit deletes only the engine's own log-* files.
+        var archive = Directory.CreateDirectory(Path.Combine(engine.Folder, "ci-log-archive")).FullName;
+        for (var i = 0; i <= 1000; i++)
+        {
+            File.WriteAllText(Path.Combine(archive, $"data{i:0000}.bin"), "");
+        }
+        engine.StartInternalLogging(Path.Combine(archive, "engine.txt"));
+        engine.Logger.StopInternalLogging();
+        Assert.True(File.Exists(Path.Combine(archive, "data0000.bin")));
+        // A bare file name is opened in the working directory.
+        var bare = $"internal-{Guid.NewGuid()}.log";
+        engine.StartInternalLogging(bare);
+        engine.Logger.StopInternalLogging();
+        Assert.Contains("Internal logging started", File.ReadAllText(bare));
+        File.Delete(bare);
     }
 
     [Fact]

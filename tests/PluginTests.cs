@@ -39,8 +39,25 @@ public class PluginTests
 
         var plugins = await Task.Run(() => { TestPlugin.FailInitialize.Value = true; return pluginManager.InitializedPlugins.ToList(); });
 
-        Assert.IsType<TestPlugin>(Assert.IsType<FailedPlugin>(Assert.Single(plugins)).OriginalPlugin);
+        Assert.IsType<TestPlugin>(Assert.Single(plugins.OfType<FailedPlugin>()).OriginalPlugin);
         Assert.Contains(MessageMetadata.ProductSupportFailed.Message.FormatUserText("Test product"), engine.LogText);
+        // A cancellation fails no plugin.
+        var second = plugins.OfType<SecondTestPlugin>().Single();
+        Assert.False(pluginManager.HandlePluginExceptionAndFailPluginIfNecessary(new OperationCanceledException(), second, out var reason));
+        Assert.Null(reason);
+        Assert.Contains(second, pluginManager.InitializedPlugins);
+
+        // ".hplug" and ".HPLUG" claimed by two plugins are one extension.
+        using var claimed = new EngineFixture();
+        await Task.Run(() => { SecondTestPlugin.Mode.Value = "extension"; return claimed.Resolve<IPluginManager>().InitializedPlugins.ToList(); });
+        Assert.Contains(MessageMetadata.ExtensionHandledByMultipleSupportPackages.Message, claimed.LogText);
+
+        // A plugin whose settings throw is failed, and the other plugins' settings still read.
+        using var throwing = new EngineFixture();
+        var provider = throwing.Resolve<ISolutionProvider>();
+        var value = await Task.Run(() => { SecondTestPlugin.Mode.Value = "options"; provider.NewSolution(); return StringValue(provider.Solution).Value; });
+        Assert.Equal("default", value);
+        Assert.Single(throwing.Resolve<IPluginManager>().InitializedPlugins.OfType<FailedPlugin>());
     }
 
     [Fact]

@@ -85,6 +85,47 @@ public class TestPlugin : IPlugin, IAnalysisRule<IDistributionGroup>
     public void Dispose() { }
 }
 
+/// <summary>
+/// A second plugin, idle unless a test sets Mode: "extension" claims ".HPLUG", "options" throws
+/// from its solution settings.
+/// </summary>
+[Export(typeof(IPlugin))]
+public class SecondTestPlugin : IPlugin
+{
+    public static readonly AsyncLocal<string> Mode = new();
+
+    public string Name => "Second test plugin";
+    public string ProductName => "Second test product";
+    public IEnumerable<string> FileExtensions => Mode.Value == "extension" ? new[] { ".HPLUG" } : Array.Empty<string>();
+    public IEnumerable<Tuple<string, string>> FileExtensionsThatAreNotDiscoverable => Array.Empty<Tuple<string, string>>();
+    public IEnumerable<TargetRootDirectory> TargetRootDirectories => Array.Empty<TargetRootDirectory>();
+    public IEnumerable<RootDirectory> SourceRootDirectories => Array.Empty<RootDirectory>();
+    public List<IConfigurationOption> SolutionConfigurationOptions =>
+        Mode.Value == "options" ? throw new InvalidOperationException("Second test plugin told to fail") : new();
+    public List<IConfigurationOption> DistributionConfigurationOptions { get; } = new();
+    public List<IConfigurationOption> DistributionItemConfigurationOptions { get; } = new();
+    public List<IConfigurationOption> SourceItemConfigurationOptions { get; } = new();
+    public IEnumerable<string> DefaultPathExclusions => Array.Empty<string>();
+    public IEnumerable<CompanyProduct> DefaultCompanyProductExclusions => Array.Empty<CompanyProduct>();
+    public IEnumerable<CommandLineParameter> CommandLineParameters => Array.Empty<CommandLineParameter>();
+    public QueryResult<T> QueryService<T>() where T : class => new QueryResult<T>(null);
+    public void Initialize(IComponentContext context, ISourceRootDirectoryMapper sourceRootDirectoryMapper, ITargetRootDirectoryMapper targetRootDirectoryMapper,
+        IFileSystemAccessor fileSystemAccessor, ISolutionProvider solutionProvider, ILogger logger, IPluginManager pluginManager) { }
+    public void DiscoverDependencies(string path, ISourceItemCreator sourceItemCreator, CancellationToken token, out ISourceItem sourceItem) =>
+        sourceItem = sourceItemCreator.GetOrCreateItemReference(path);
+    public IEnumerable<IAnalysisRule> GetAnalysisRules() => Array.Empty<IAnalysisRule>();
+    public void BuildPreCopy(IDistributionGroup distributionGroup, CancellationToken token) { }
+    public void BuildPostCopy(IDistributionGroup distributionGroup, string stageDirectoryFullPath, CancellationToken token) { }
+    public void SolutionConfigurationOptionsChanged(IDialogConfigurationOptionValues dialogOptionValues) { }
+    public void PreDiscovery(CancellationToken token) { }
+    public void PostDiscovery(CancellationToken token) { }
+    public IEnumerable<LogEntryPayload> GetBuildSummary() => Array.Empty<LogEntryPayload>();
+    public IEnumerable<string> GetDefaultProtectedDirectories() => Array.Empty<string>();
+    public void UpdateDistributionName(IList<IConfigurationOptionValue> optionValues, string oldDistributionName, string newDistributionName) { }
+    public void UpdateArchitecture(IList<IConfigurationOptionValue> optionValues, IPackage package, IEnumerable<IRequiredTargetMove> requiredMoves) { }
+    public void Dispose() { }
+}
+
 /// <summary>Registers a value the tests resolve, to show the engine takes in plugin modules.</summary>
 [Export(typeof(IPluginModule))]
 public class TestPluginModule : Module, IPluginModule
