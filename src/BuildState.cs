@@ -67,9 +67,10 @@ namespace NationalInstruments.PackageBuilder.Engine
                 _logger.Info(entry.Text, Operation.Build, Duration.Transient, 0, null, entry.Details);
             }
 
-            // The format has no hour field, so an action that runs 1 h 2 min 3.45 s shows as
-            // "02:03.45".
-            string strElapsedTime = (DateTime.Now - _dateTimeActionStarted).ToString($"mm{@"\:"}ss{@"\."}ff", CultureInfo.InvariantCulture);
+            // Whole minutes keep the hours, so an action that runs 1 h 2 min 3.45 s shows as
+            // "62:03.45".
+            var elapsedTime = DateTime.Now - _dateTimeActionStarted;
+            string strElapsedTime = $"{(int)elapsedTime.TotalMinutes:00}:" + elapsedTime.ToString($"ss{@"\."}ff", CultureInfo.InvariantCulture);
             string strSummary;
 
             // Discover reports only whether it was canceled, never success or failure counts.

@@ -283,10 +283,10 @@ namespace NationalInstruments.PackageBuilder.Engine
                 CreateDirectory(destinationDirectoryPath);
             }
 
-            // The + 1 skips the separator after the source root. Example: source "C:\src" and file
-            // "C:\src\a\b.txt" give Substring(7) = "a\b.txt". sourceDirectoryPath must not end in
-            // a separator and must match the start of the enumerated paths exactly.
-            var sourcePathLength = sourceDirectoryPath.Length + 1;
+            // The + 1 skips the separator after the source root. Example: source "C:\src" or
+            // "C:\src\" and file "C:\src\a\b.txt" give Substring(7) = "a\b.txt".
+            // sourceDirectoryPath must match the start of the enumerated paths exactly.
+            var sourcePathLength = sourceDirectoryPath.TrimEnd('\\', '/').Length + 1;
 
             // Copy directories
             var sourceDirectories = GetDirectories(sourceDirectoryPath, "*", SearchOption.AllDirectories);

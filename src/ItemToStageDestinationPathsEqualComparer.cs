@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace NationalInstruments.PackageBuilder.Engine
@@ -16,9 +17,8 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         public int GetHashCode(IItemToStage obj)
         {
-            // The hash uses plain string hashing while Equals compares paths, so paths that differ
-            // only in a way PathEquals ignores can land in different buckets.
-            return obj.DestinationRelativePath.GetHashCode();
+            // Hashed ignoring case, as PathEquals compares.
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.DestinationRelativePath);
         }
     }
 }

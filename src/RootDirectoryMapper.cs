@@ -20,14 +20,15 @@ namespace NationalInstruments.PackageBuilder.Engine
         public T GetRootDirectoryOfPhysicalPath(string absolutePath, params T[] directoriesToIgnore)
         {
             // The longest physical path is tried first, so nested roots win. For example, with
-            // "C:\A" and "C:\A\B", the path "C:\A\B\f" maps to "C:\A\B". The match is a plain
-            // case-insensitive prefix test, so "C:\AB" also matches "C:\A". A root with no
-            // physical path on this machine matches nothing.
+            // "C:\A" and "C:\A\B", the path "C:\A\B\f" maps to "C:\A\B". The match ignores
+            // case and takes the root itself or a path below it, so "C:\AB" does not match "C:\A".
+            // A root with no physical path on this machine matches nothing.
             var orderedRootDirs = RootDirectories.Where(x => !string.IsNullOrEmpty(x.PhysicalPath)).OrderByDescending(x => x.PhysicalPath.Length);
             foreach (var rootDir in orderedRootDirs)
             {
                 var canIgnore = directoriesToIgnore != null && directoriesToIgnore.Contains(rootDir);
-                if (!canIgnore && absolutePath.StartsWith(rootDir.PhysicalPath, true, CultureInfo.InvariantCulture))
+                if (!canIgnore && absolutePath.StartsWith(rootDir.PhysicalPath, true, CultureInfo.InvariantCulture)
+                    && (absolutePath.Length == rootDir.PhysicalPath.Length || absolutePath[rootDir.PhysicalPath.Length] is '\\' or '/'))
                 {
                     return rootDir;
                 }

@@ -61,10 +61,8 @@ namespace NationalInstruments.PackageBuilder.Engine
             // Use the alias with the current physical path
             if (sourceRootDirectory != null && !ReferenceEquals(solutionSourceRootDirectory, sourceRootDirectory))
             {
-                // The physical path is escaped to be matched literally and ignoring case; every
-                // match is replaced, not only the leading one.
-                return Regex.Replace(absolutePath, Regex.Escape(sourceRootDirectory.PhysicalPath),
-                    sourceRootDirectory.LogicalName, RegexOptions.IgnoreCase);
+                // Only the leading root is replaced, as loading undoes only that one.
+                return absolutePath.ReplaceFirstOccurrenceIgnoreCase(sourceRootDirectory.PhysicalPath, sourceRootDirectory.LogicalName);
             }
 
             // Items in the solution's own root, or in no root, are stored relative to the solution

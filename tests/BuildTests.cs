@@ -79,6 +79,16 @@ public class BuildTests
         var (solution, package) = NewSolutionWithPackage(engine, "acme-demo");
         var readme = await AddFileAsync(engine, solution, package, "readme.txt");
         await AddFileAsync(engine, solution, package, "tool.exe");
+        // A folder added with a trailing separator keeps its files' names whole.
+        engine.WriteFile(Path.Combine("data", "alpha.txt"), "alpha");
+        engine.WriteFile(Path.Combine("data", "sub", "beta.txt"), "beta");
+        var folder = solution.AddUndiscoverableDirectories(new[] { Path.Combine(engine.Folder, "data") + Path.DirectorySeparatorChar }).Single();
+        engine.Resolve<Func<ISourceItem, string, IDistributionFileItem>>()(folder, Path.Combine("[ProgramData]", "Acme", "data")).MoveToDistribution(package);
+        // Two items differing only in case stage once, also with prebuild analysis off.
+        await AddFileAsync(engine, solution, package, "A.txt");
+        var lower = (await solution.AddDiscoverableItemsAsync(new[] { engine.WriteFile(Path.Combine("input", "a.txt"), "a.txt") }, None)).Single();
+        engine.Resolve<Func<ISourceItem, string, IDistributionFileItem>>()(lower, Path.Combine("[ProgramData]", "acme", "a.txt")).MoveToDistribution(package);
+        package.PrebuildAnalysisEnabled = false;
         var installedExtra = (IPackage)engine.Resolve<IIndex<Type, Func<string, ISolution, IDistribution>>>()[typeof(IPackage)]("Extra", solution);
         (installedExtra.PackageName, installedExtra.Version) = ("acme-extra", "5.0.0");
         var recommends = engine.Resolve<AutoMapper.IMapper>().Map<IPackageRelationship>("acme-extra (= 5.0.0)");
@@ -113,6 +123,9 @@ public class BuildTests
         var data = DataOfPackageFile(Path.Combine(engine.Folder, "Packages", fileName));
         Assert.Equal("readme.txt", data[Path.Combine("ProgramData", "Acme", "readme.txt")]);
         Assert.Equal("tool.exe", data[Path.Combine("ProgramData", "Acme", "tool.exe")]);
+        Assert.Equal("beta", data[Path.Combine("ProgramData", "Acme", "data", "sub", "beta.txt")]);
+        Assert.Equal("alpha", data[Path.Combine("ProgramData", "Acme", "data", "alpha.txt")]);
+        Assert.Single(data.Keys, k => k.Equals(Path.Combine("ProgramData", "Acme", "A.txt"), StringComparison.OrdinalIgnoreCase));
         Assert.Contains("tool.exe", data["instructions"]);
         Assert.Contains("Readme.lnk", data["instructions"]);
         Assert.True(File.Exists(Path.Combine(engine.Folder, "SourceDistributions", "Acme Source", "ProgramData", "Acme", "notes.txt")));

@@ -14,7 +14,7 @@ public class PackageManagerTests
     public async Task PackagesComeFromThePackageManagerHome()
     {
         using var engine = new EngineFixture();
-        var installedList = engine.WriteFile(Path.Combine("home", "installed"), "Package: acme-tool\nVersion: 1.2.10\nArchitecture: windows_all\nDepends: acme-base (>> 1.0.0)\n");
+        var installedList = engine.WriteFile(Path.Combine("home", "installed"), "Package: acme-tool\nVersion: 1.2.10\nArchitecture: windows_all\nDepends: acme-base (>> 1.0.0), acme-lib (>= 2.0)\n");
         engine.WriteFile(Path.Combine("home", "feeds", "main", "Packages"), "Package: acme-lib\nVersion: 2.0\nArchitecture: windows_x64\nFilename: acme-lib_2.0_windows_x64.nipkg\n");
         var previousHome = Environment.GetEnvironmentVariable(PackageManager.HomeVariable);
         Environment.SetEnvironmentVariable(PackageManager.HomeVariable, Path.Combine(engine.Folder, "home"));
@@ -26,8 +26,9 @@ public class PackageManagerTests
             var available = Assert.Single(await cache.GetAvailablePackagesAsync(CancellationToken.None));
 
             Assert.Equal(("acme-tool", "1.2.10"), (installed.PackageName, installed.Version));
-            var relationship = Assert.Single(installed.PackageRelationships);
-            Assert.Equal((Relation.Depends, "acme-base", Constraint.StrictlyLater, "1.0.0"), (relationship.Relation, relationship.PackageName, relationship.Constraint, relationship.Version));
+            Assert.Equal(
+                new[] { (Relation.Depends, "acme-base", Constraint.StrictlyLater, "1.0.0"), (Relation.Depends, "acme-lib", Constraint.LaterOrEqual, "2.0") },
+                installed.PackageRelationships.Select(r => (r.Relation, r.PackageName, r.Constraint, r.Version)));
             Assert.Equal(("acme-lib", "windows_x64"), (available.PackageName, available.Architecture));
 
             File.AppendAllText(installedList, "\nPackage: acme-late\nVersion: 1.0.0\nArchitecture: windows_all\n");

@@ -80,6 +80,22 @@ public class SolutionTests
         Assert.All(loaded.Feeds, f => Assert.Same(loadedPackage, Assert.IsAssignableFrom<IPackageProduct>(f.Products.First()).Package));
         Assert.Equal(onDisk, Assert.IsAssignableFrom<IOnDiskInstallerProduct>(Assert.Single(loaded.Feeds[1].Products.Skip(1))).Path);
 
+        // An output folder beside a root, or one that repeats the root's text, set before the
+        // first save, opens as it was saved.
+        var bob = Path.Combine(engine.Folder, "bob");
+        engine.Resolve<ISourceRootDirectoryMapper>().AddRootDirectories(new[] { new RootDirectory("[Bob]", bob) });
+        foreach (var output in new[] { bob + "by", Path.Combine(bob, "x") + bob + "-out" })
+        {
+            var unsaved = NewSolution(engine);
+            unsaved.AddDistribution(NewDistribution<IPackage>(engine, unsaved, "Tool"));
+            unsaved.Distributions[0].OutputDirectory = output;
+            var saved = Path.Combine(engine.Folder, "output.pbs");
+            Assert.True(provider.TrySaveSolution(saved, out _));
+            Assert.DoesNotContain("[Bob]by", File.ReadAllText(saved));
+            await provider.TryLoadSolutionAsync(saved);
+            Assert.Equal(output, engine.Resolve<IDirectoryManager>().GetOutputDirectoryFullPath((IPackage)provider.Solution.Distributions[0]));
+        }
+
         File.WriteAllText(path, File.ReadAllText(path).Replace("[ProgramData]", "[Nowhere]"));
         result = await provider.TryLoadSolutionAsync(path);
 

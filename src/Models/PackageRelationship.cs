@@ -148,9 +148,9 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 
 		/// <summary>
 		/// Reads strings such as "pkg (&gt;=1.2.3)" into PackageName, an optional one- or
-		/// two-character Constraint, and a Version with at least three numeric parts.
+		/// two-character Constraint, and any package Version, such as "2.0" or "1:2.0.0".
 		/// </summary>
-		public static readonly Regex PackageRelationshipRegex = new Regex(@"(?<PackageName>[^ ]+)\s*(\((?<Constraint>[>,=,<]{1,2})?\s*(?<Version>\d+\.\d+\.\d+.*)?\))?");
+		public static readonly Regex PackageRelationshipRegex = new Regex(@"(?<PackageName>[^ ]+)\s*(\((?<Constraint>[>,=,<]{1,2})?\s*(?<Version>[^\s)]+)?\))?");
 
 		public void SetPackageVersionIfSyncedToPackage()
 		{
