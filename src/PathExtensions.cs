@@ -195,6 +195,16 @@ namespace NationalInstruments.PackageBuilder.Engine
             return path.StartsWith(match, StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>
+        /// True when the path is the directory itself or lies below it, so "C:\\DirOther" is not
+        /// below "C:\\Dir".
+        /// </summary>
+        public static bool PathIsAtOrBelow(this string path, string directory)
+        {
+            return path.PathStartsWith(directory)
+                && (path.Length == directory.Length || path[directory.Length] is '\\' or '/');
+        }
+
         public static bool PathEndsWith(this string path, string match)
         {
             return path.EndsWith(match, StringComparison.OrdinalIgnoreCase);

@@ -18,9 +18,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 protectedDirPath = Path.Substring(0, Path.Length - 1);
             }
             // The folder and what lies below it are protected, not a sibling such as "C:\DirOther".
-            return distributionItemPath.PathEquals(protectedDirPath)
-                || distributionItemPath.PathStartsWith(protectedDirPath + NiLongPath.DirectorySeparatorChar)
-                || distributionItemPath.PathStartsWith(protectedDirPath + NiLongPath.AltDirectorySeparatorChar);
+            return distributionItemPath.PathIsAtOrBelow(protectedDirPath);
         }
 
         public string ExportString => Path;

@@ -27,8 +27,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             foreach (var rootDir in orderedRootDirs)
             {
                 var canIgnore = directoriesToIgnore != null && directoriesToIgnore.Contains(rootDir);
-                if (!canIgnore && absolutePath.StartsWith(rootDir.PhysicalPath, true, CultureInfo.InvariantCulture)
-                    && (absolutePath.Length == rootDir.PhysicalPath.Length || absolutePath[rootDir.PhysicalPath.Length] is '\\' or '/'))
+                if (!canIgnore && absolutePath.PathIsAtOrBelow(rootDir.PhysicalPath))
                 {
                     return rootDir;
                 }
