@@ -145,29 +145,11 @@ namespace NationalInstruments.PackageBuilder.Engine
         {
             _buildState.RecordActionStart(UserInitiatedAction.Discover);
             Discovering = true;
-            OperationResult status;
-            try
-            {
-                await Task.Run(() => _discoveryService.Value.DiscoverInputItems(inputItems, token, out _), token);
-                status = OperationResult.Success;
-            }
-            catch (OperationCanceledException)
-            {
-                status = OperationResult.Canceled;
-            }
-            catch (HandledException)
-            {
-                status = OperationResult.Failure;
-            }
-            catch (Exception ex)
-            {
-                _logger.Error(ex.Message, Operation.Discover, Duration.Stateful, 0, null, null, ex);
-                status = OperationResult.Failure;
-            }
-            finally
-            {
-                Discovering = false;
-            }
+            // Every outcome comes back as a result, so discovery always ends here.
+            var status = await OperationDispatcher.GetResultAsync(
+                () => Task.Run(() => _discoveryService.Value.DiscoverInputItems(inputItems, token, out _), token),
+                _logger, Operation.Discover, null);
+            Discovering = false;
 
             _buildState.RecordOperationResult(status, Operation.Discover, null);
             _buildState.RecordActionEnd();

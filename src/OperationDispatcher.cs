@@ -120,34 +120,38 @@ namespace NationalInstruments.PackageBuilder.Engine
             return status == OperationResult.Success;
         }
 
-        /// <summary>
-        /// A HandledException was logged where it was thrown; any other exception is logged here.
-        /// </summary>
         private async Task<OperationResult> RunAsync(Func<Task> step, Operation operation, string name)
         {
-            OperationResult status;
-            try
-            {
-                await step();
-                status = OperationResult.Success;
-            }
-            catch (OperationCanceledException)
-            {
-                status = OperationResult.Canceled;
-            }
-            catch (HandledException)
-            {
-                status = OperationResult.Failure;
-            }
-            catch (Exception ex)
-            {
-                _logger.Error(ex.Message, operation, Duration.Stateful, 0, name, null, ex);
-                status = OperationResult.Failure;
-            }
-
+            var status = await GetResultAsync(step, _logger, operation, name);
             LogOutcome(name, operation, status == OperationResult.Success ? PublicStrings.Successful
                 : status == OperationResult.Canceled ? PublicStrings.CanceledByUser : PublicStrings.FailedLower);
             return status;
+        }
+
+        /// <summary>
+        /// Runs the step and gives its outcome. A HandledException was logged where it was thrown;
+        /// any other exception is logged here.
+        /// </summary>
+        internal static async Task<OperationResult> GetResultAsync(Func<Task> step, ILogger logger, Operation operation, string name)
+        {
+            try
+            {
+                await step();
+                return OperationResult.Success;
+            }
+            catch (OperationCanceledException)
+            {
+                return OperationResult.Canceled;
+            }
+            catch (HandledException)
+            {
+                return OperationResult.Failure;
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex.Message, operation, Duration.Stateful, 0, name, null, ex);
+                return OperationResult.Failure;
+            }
         }
 
         private void LogOutcome(string name, Operation operation, string outcome)
