@@ -38,6 +38,7 @@ async Task<ExitCode> RunAsync(string[] positional)
         throw new CliException("Usage: <solution file> <action>, where action is one of Discover, Clean, Analyze, BuildPackages, DeployFeeds, BuildSolution");
     }
     container.Resolve<IPluginManager>();
+    container.Resolve<IExclusionInfo>().LoadDefaultMatches();
     var solutionProvider = container.Resolve<ISolutionProvider>();
     // A missing or invalid path throws; an unreadable file gives a failed result.
     string failureMessage;

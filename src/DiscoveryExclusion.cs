@@ -11,24 +11,15 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// </summary>
     public class DiscoveryExclusion : IDiscoveryExclusion
     {
-        private readonly ExclusionInfo _exclusionInfo;
-        private bool _defaultMatchesLoaded;
+        private readonly IExclusionInfo _exclusionInfo;
 
-        public DiscoveryExclusion(ExclusionInfo exclusionInfo)
+        public DiscoveryExclusion(IExclusionInfo exclusionInfo)
         {
             _exclusionInfo = exclusionInfo;
         }
 
         public void Exclude(IEnumerable<ISourceItem> inputItem, CancellationToken token)
         {
-            // Added on first use, when the plugins that add default exclusions are known, beside
-            // the rules a caller added. Adding again would add every default a second time.
-            if (!_defaultMatchesLoaded)
-            {
-                _exclusionInfo.AddDefaultMatches();
-                _defaultMatchesLoaded = true;
-            }
-
             // Dependencies can form cycles, so each item is walked once.
             var visitedItems = new HashSet<ISourceItem>(ObjectReferenceEqualityComparer<ISourceItem>.Default);
             var pendingItems = new Stack<ISourceItem>(inputItem);

@@ -188,7 +188,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             builder.RegisterType<BuildState>().As<IBuildState>().SingleInstance();
 
             builder.RegisterType<DiscoveryExclusion>().As<IDiscoveryExclusion>().SingleInstance();
-            builder.RegisterType<ExclusionInfo>().AsSelf().As<IExclusionInfo>().SingleInstance();
+            builder.RegisterType<ExclusionInfo>().As<IExclusionInfo>().SingleInstance();
 
             builder.RegisterType<DropBehaviorOverrides>().As<IDropBehaviorOverrides>().SingleInstance();
             builder.RegisterType<ProtectedDirectoryInfo>().As<IProtectedDirectoryInfo>().SingleInstance();

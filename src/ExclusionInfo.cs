@@ -184,14 +184,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         public void LoadDefaultMatches()
         {
             ClearMatches();
-            AddDefaultMatches();
-        }
 
-        /// <summary>
-        /// Adds the defaults beside the current rules.
-        /// </summary>
-        public void AddDefaultMatches()
-        {
             // Exclusions
             AddPathMatches(DefaultPathExclusions, exclude: true);
 

@@ -74,6 +74,12 @@ public class DiscoveryTests
         Assert.Null(again);
         Assert.Single(solution.InputSourceItems);
         Assert.Contains(PublicStrings.CannotAddDuplicateDirectories + folder, engine.LogText);
+
+        // Folders added at an index keep their order.
+        var last = solution.AddUndiscoverableDirectories(new[] { Path.Combine(engine.Folder, "z") }).Single();
+        var batch = new[] { "u", "v" }.Select(n => Path.Combine(engine.Folder, n)).ToArray();
+        Assert.Equal(batch, solution.AddUndiscoverableDirectories(batch, 1).Select(i => i.AbsolutePath));
+        Assert.Equal(new[] { folder }.Concat(batch).Append(last.AbsolutePath), solution.InputSourceItems.Select(i => i.AbsolutePath));
     }
 
     [Fact]
@@ -164,29 +170,31 @@ public class DiscoveryTests
         exclusions.AddPathMatch("skipped", exclude: true);
 
         await solution.AddDiscoverableItemsAsync(new[] { Path.Combine(engine.Folder, "in") }, CancellationToken.None);
-        var writer = new StringWriter();
-        exclusions.SaveMatchStrings(writer);
-
         var paths = solution.SourceItems.Select(i => i.AbsolutePath).ToList();
         Assert.Contains(kept, paths);
         Assert.DoesNotContain(skipped, paths);
-        var lines = writer.ToString().Split(Environment.NewLine);
+        var lines = SavedMatchLines(exclusions);
         Assert.Equal(
             new[] { "[Exclude Paths]", "[Include Paths]", "[Exclude Company Products]", "[Include Company Products]" },
             lines.Where(l => l.EndsWith(" Paths]") || l.EndsWith(" Products]")));
-        Assert.Equal("skipped", lines[1]);
-        // Discovery loaded the defaults into the same rules the caller added to.
-        Assert.Contains("Microsoft, Office", lines);
+        // The start loaded the defaults once; discovery keeps the caller's rule beside them.
+        Assert.Contains("skipped", lines);
+        Assert.Single(lines, "Microsoft, Office");
 
-        // Loading the defaults replaces every rule, inclusions too, and twice gives one copy.
+        // Loading the defaults replaces every rule, inclusions too, and a discovery adds none.
         exclusions.AddPathMatch("mine_", exclude: false);
         exclusions.LoadDefaultMatches();
-        exclusions.LoadDefaultMatches();
-        writer = new StringWriter();
-        exclusions.SaveMatchStrings(writer);
-        lines = writer.ToString().Split(Environment.NewLine);
+        await solution.AddDiscoverableItemsAsync(new[] { engine.WriteFile(Path.Combine("more", "a.txt")) }, CancellationToken.None);
+        lines = SavedMatchLines(exclusions);
         Assert.DoesNotContain("skipped", lines);
         Assert.DoesNotContain("mine_", lines);
         Assert.Single(lines, "Microsoft, Office");
+    }
+
+    private static string[] SavedMatchLines(IExclusionInfo exclusions)
+    {
+        var writer = new StringWriter();
+        exclusions.SaveMatchStrings(writer);
+        return writer.ToString().Split(Environment.NewLine);
     }
 }

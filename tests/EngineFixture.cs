@@ -5,11 +5,12 @@ namespace NationalInstruments.PackageBuilder.Engine.Tests;
 
 /// <summary>
 /// A container built from EngineModule as the example builds it, with internal logging started
-/// into a temp folder that is removed on dispose.
+/// into a temp folder that is removed on dispose, and the default exclusions loaded as the example
+/// loads them.
 /// </summary>
 public sealed class EngineFixture : IDisposable
 {
-    public EngineFixture()
+    public EngineFixture(bool loadDefaultMatches = true)
     {
         Folder = Directory.CreateTempSubdirectory("engine-test-").FullName;
         var containerBuilder = new ContainerBuilder();
@@ -22,6 +23,11 @@ public sealed class EngineFixture : IDisposable
         Logger = Container.Resolve<ILogger>();
         SynchronizationContext.SetSynchronizationContext(context);
         StartInternalLogging(Path.Combine(Folder, "internal.log"));
+        Container.Resolve<IPluginManager>();
+        if (loadDefaultMatches)
+        {
+            Container.Resolve<IExclusionInfo>().LoadDefaultMatches();
+        }
     }
 
     public void StartInternalLogging(string path) =>

@@ -34,10 +34,11 @@ public class PluginTests
     [Fact]
     public async Task PluginThatThrowsInInitializeBecomesFailedPlugin()
     {
-        using var engine = new EngineFixture();
+        // The start initializes the plugins when it loads the default exclusions.
+        using var engine = await Task.Run(() => { TestPlugin.FailInitialize.Value = true; return new EngineFixture(); });
         var pluginManager = engine.Resolve<IPluginManager>();
 
-        var plugins = await Task.Run(() => { TestPlugin.FailInitialize.Value = true; return pluginManager.InitializedPlugins.ToList(); });
+        var plugins = pluginManager.InitializedPlugins.ToList();
 
         Assert.IsType<TestPlugin>(Assert.Single(plugins.OfType<FailedPlugin>()).OriginalPlugin);
         Assert.Contains(MessageMetadata.ProductSupportFailed.Message.FormatUserText("Test product"), engine.LogText);
@@ -48,8 +49,7 @@ public class PluginTests
         Assert.Contains(second, pluginManager.InitializedPlugins);
 
         // ".hplug" and ".HPLUG" claimed by two plugins are one extension.
-        using var claimed = new EngineFixture();
-        await Task.Run(() => { SecondTestPlugin.Mode.Value = "extension"; return claimed.Resolve<IPluginManager>().InitializedPlugins.ToList(); });
+        using var claimed = await Task.Run(() => { SecondTestPlugin.Mode.Value = "extension"; return new EngineFixture(); });
         Assert.Contains(MessageMetadata.ExtensionHandledByMultipleSupportPackages.Message, claimed.LogText);
 
         // A plugin whose settings throw is failed, and the other plugins' settings still read.
@@ -63,7 +63,8 @@ public class PluginTests
     [Fact]
     public void CommandLineParameterIsListedBeforeInitializeAndInitializesOnUse()
     {
-        using var engine = new EngineFixture();
+        // A command line is read before the start loads the defaults, which initializes plugins.
+        using var engine = new EngineFixture(loadDefaultMatches: false);
         var parameters = new List<CommandLineParameter>();
 
         engine.Resolve<IPluginManager>().GetCommandLineParameters(parameters);
@@ -88,8 +89,8 @@ public class PluginTests
         Assert.Equal("saved", StringValue(provider.Solution).Value);
         Assert.Contains("Options saved", Plugin(engine).Calls);
         // Without the plugin the setting cannot be read, and the load says so.
-        using var other = new EngineFixture();
-        var result = await Task.Run(() => { TestPlugin.FailInitialize.Value = true; return other.Resolve<ISolutionProvider>().TryLoadSolutionAsync(path); });
+        using var other = await Task.Run(() => { TestPlugin.FailInitialize.Value = true; return new EngineFixture(); });
+        var result = await other.Resolve<ISolutionProvider>().TryLoadSolutionAsync(path);
         Assert.Contains(result.Warnings, w => w.Contains(TestPlugin.OptionName));
     }
 

@@ -208,7 +208,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
             // callers can receive null items.
             return paths.Select(path => AnyInputSourceItems(path)
                 ? LogExistingDirectory(path)
-                : InsertInputSourceItem(_sourceItemCreator.CreateUndiscoverableDirectory(path), index)).ToList();
+                : InsertInputSourceItem(_sourceItemCreator.CreateUndiscoverableDirectory(path), index++)).ToList();
         }
 
         public void DeleteInputItem(ISourceItem itemToDelete)
