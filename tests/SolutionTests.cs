@@ -178,6 +178,18 @@ public class SolutionTests
         Assert.True(installer.AddProduct(NewProduct<PackageInstaller>(engine, package)));
         Assert.Equal(new[] { feed, installer }, package.Feeds);
 
+        // A product given another package relays that package's changes, not the old one's.
+        var product = (IPackageProduct)installer.Products.Single();
+        var other = (IPackage)NewDistribution<IPackage>(engine, solution, "Other");
+        product.Package = other;
+        var changed = new List<string>();
+        product.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+        package.Name = "Old";
+        Assert.Empty(changed);
+        other.Name = "New";
+        Assert.Contains(nameof(IProduct.Name), changed);
+        product.Package = package;
+
         solution.DeleteFeed(feed);
         Assert.Equal(new[] { installer }, solution.Feeds);
         Assert.Equal(new[] { installer }, package.Feeds);

@@ -9,9 +9,6 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 		protected PackageProduct(IPackage package, IPropertyValidator propertyValidator) : base(propertyValidator)
 		{
 			Package = package;
-			// A weak event subscription, so this product does not keep the package alive through
-			// its handler.
-			PropertyChangedEventManager.AddHandler(Package, PackagePropertyChanged, string.Empty);
 		}
 
 		public sealed override string Name
@@ -43,7 +40,14 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 			get => _package;
 			set
 			{
+				if (_package != null)
+				{
+					PropertyChangedEventManager.RemoveHandler(_package, PackagePropertyChanged, string.Empty);
+				}
 				SetProperty(ref _package, value);
+				// A weak event subscription, so this product does not keep the package alive through
+				// its handler. It follows the package, so only the current one's changes are relayed.
+				PropertyChangedEventManager.AddHandler(_package, PackagePropertyChanged, string.Empty);
 				// Every property that reads from the package is raised after it is replaced.
 				OnPropertyChanged(nameof(Name));
 				OnPropertyChanged(nameof(PackageName));

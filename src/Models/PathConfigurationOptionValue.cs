@@ -73,11 +73,11 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         {
             unchecked
             {
-                var hashCode = RelativePath?.GetHashCode() ?? 0;
+                var hashCode = RelativePath == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(RelativePath);
                 // The relative hash is multiplied by 397 and then XORed with the absolute hash.
-                // This way swapping the two paths usually changes the result. The hash uses plain
-                // string hashing, while Equals uses PathExtensions.PathEquals.
-                hashCode = (hashCode * 397) ^ (AbsolutePath?.GetHashCode() ?? 0);
+                // This way swapping the two paths usually changes the result. Both ignore case,
+                // as PathExtensions.PathEquals does in Equals.
+                hashCode = (hashCode * 397) ^ (AbsolutePath == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(AbsolutePath));
                 return hashCode;
             }
         }
