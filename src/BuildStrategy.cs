@@ -121,9 +121,8 @@ namespace NationalInstruments.PackageBuilder.Engine
                 }
                 catch (System.Exception ex) when (ExceptionFilter.IO(ex))
                 {
-                    // Only the inner exception is passed on, and it may be null when the IO error
-                    // had none; the outer message is given as context.
-                    Logger.LogUserMessageForException(MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory, Operation.Clean, Duration.Stateful, ex.InnerException, logMessageParameters: new object[] { ex.Message });
+                    // The exception is passed on with its message as context.
+                    Logger.LogUserMessageForException(MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory, Operation.Clean, Duration.Stateful, ex, logMessageParameters: new object[] { ex.Message });
                     throw new HandledException($"Break build: {MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory.Message}", ex);
                 }
             }, token);

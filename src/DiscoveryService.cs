@@ -74,7 +74,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             DiscoverDependencies(inputItems, token, out discoveryResults);
             // Exclusion runs after discovery and before merging, so excluded items never reach the
             // solution or the change logs.
-            _discoveryExclusion.Exclude(discoveryResults, token);
+            _discoveryExclusion.Exclude(discoveryResults.Where(result => result != null), token);
             MergeSourceItemsWithDiscoveryResults(inputItems, discoveryResults, mergeData);
 
             // Reference counts are recalculated from the non-missing inputs plus every item
@@ -129,7 +129,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                     MessageMetadata.ErrorOccurredWhileDiscoveringDependencies,
                     Operation.Discover,
                     Duration.Stateful,
-                    ex.InnerException,
+                    ex,
                     null,
                     new object[] { ex.Message },
                     null);
@@ -140,10 +140,8 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         private void MergeSourceItemsWithDiscoveryResults(IEnumerable<ISourceItem> inputItems, IEnumerable<ISourceItem> discoveryResults, DiscoveryMergeTrackingData mergeData)
         {
-            // Zip pairs items by position, so this depends on discoveryResults holding one entry
-            // per input, in input order. Because nulls are dropped when the results are built, a
-            // null result shifts every later pair onto the wrong input. Zip stops at the shorter
-            // sequence.
+            // Zip pairs items by position, so discoveryResults holds one entry per input, in input
+            // order; an input that gave no result keeps its place as null and is skipped here.
             var mergeItems = inputItems
                 .Zip(discoveryResults, (x, y) => new MergeSourceItemPair(x, y))
                 .Where(p => p.NewItem != null);
@@ -171,8 +169,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             foreach (var item in inputItems)
             {
                 DiscoverDependencies(item.AbsolutePath, creator, token, out var result);
-                if (result != null)
-                    discoveryResults.Add(result);
+                discoveryResults.Add(result);
             }
             _pluginManager.PostDiscovery(token);
         }

@@ -94,7 +94,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             RegisterValidationRules();
 
             Name = name;
-            DistributionItems = new ObservableCollection<IDistributionItem>();
+            DistributionItems = new DistributionItemCollection();
             // Keeps SourceItem.DistributionInclusionCount in step with membership in this
             // collection.
             DistributionItems.CollectionChanged += DistributionItemsOnCollectionChanged;
@@ -113,8 +113,8 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         private static void DistributionItemsOnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Only Add and Remove change the counts; other actions, such as Reset, leave them as
-            // they are.
+            // Replace is a Remove of the old items, then an Add of the new ones. Clear removes the
+            // items one by one, so a Reset carries none.
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
@@ -129,6 +129,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
+                case NotifyCollectionChangedAction.Replace:
                     foreach (var item in e.OldItems)
                     {
                         if (item is IDistributionItem distributionItem && distributionItem.SourceItem != null)
@@ -136,7 +137,25 @@ namespace NationalInstruments.PackageBuilder.Engine
                             distributionItem.SourceItem.DistributionInclusionCount--;
                         }
                     }
+                    if (e.Action == NotifyCollectionChangedAction.Replace)
+                    {
+                        goto case NotifyCollectionChangedAction.Add;
+                    }
                     break;
+            }
+        }
+
+        /// <summary>
+        /// Clear removes the items one at a time, so the handler sees each removed item.
+        /// </summary>
+        private sealed class DistributionItemCollection : ObservableCollection<IDistributionItem>
+        {
+            protected override void ClearItems()
+            {
+                while (Count > 0)
+                {
+                    RemoveAt(Count - 1);
+                }
             }
         }
 

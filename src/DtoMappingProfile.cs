@@ -34,7 +34,8 @@ namespace NationalInstruments.PackageBuilder.Engine
             // mapping entire classes that are irrelevant to the DTO. 
             //
             // eg, Package.PackageFeed gets the Feed.Packages which gets the package, which gets the PackageFeed and all the way down
-            ShouldMapProperty = propertyInfo => true;
+            ShouldMapField = fieldInfo => false;
+            ShouldMapProperty = propertyInfo => propertyInfo.GetMethod?.IsPublic == true;
             // this mess ensures we don't end up with a new PackagingError when we take a copy of the original package
             this.Internal().ForAllMaps((tm, me) =>
             {

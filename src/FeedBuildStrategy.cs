@@ -90,7 +90,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 }
                 catch (System.Exception ex) when (ExceptionFilter.IO(ex))
                 {
-                    Logger.LogUserMessageForException(MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory, Operation.Clean, Duration.Stateful, ex.InnerException, logMessageParameters: new object[] { ex.Message });
+                    Logger.LogUserMessageForException(MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory, Operation.Clean, Duration.Stateful, ex, logMessageParameters: new object[] { ex.Message });
                     throw new HandledException($"Break build: {MessageMetadata.ErrorOccurredWhileCleaningOutputDirectory.Message}", ex);
                 }
             }, token);

@@ -90,7 +90,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// </summary>
         public static int GetTreeHeight<T>(this IEnumerable<T> roots, Func<T, IEnumerable<T>> childSelector)
         {
-            var height = 1;
+            var height = 0;
             var queue = new Queue<T>(roots);
             var seen = new HashSet<T>();
 

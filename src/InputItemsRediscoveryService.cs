@@ -58,7 +58,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             var allPluginSucceeded = DiscoverDependenciesFromPlugins(inputItems, token, out var discoveryResults);
             // Exclusions are applied before merging, so excluded results never reach the graph or
             // the change log.
-            discoveryExclusion.Exclude(discoveryResults, token);
+            discoveryExclusion.Exclude(discoveryResults.Where(result => result != null), token);
             // inputItems is enumerated again here after discovery, so it must yield the same items
             // in the same order both times.
             MergeSourceItemsWithDiscoveryResults(inputItems, discoveryResults, mergeData);
@@ -85,7 +85,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         /// <summary>
         /// Runs every input item through the plugins using one item set and creator, bracketed by
-        /// PreDiscovery and PostDiscovery. Null results are not added to the list.
+        /// PreDiscovery and PostDiscovery. A null result keeps its input's place in the list.
         /// </summary>
         private bool DiscoverDependenciesFromPlugins(IEnumerable<ISourceItem> inputItems, CancellationToken token, out List<ISourceItem> discoveryResults)
         {
@@ -99,10 +99,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 // &= always evaluates the right side, so every input is still discovered after an
                 // earlier plugin failure.
                 allPluginSucceeded &= pluginService.DiscoverDependencies(inputItem.AbsolutePath, creator, token, out var discoveryResult);
-                if (discoveryResult != null)
-                {
-                    discoveryResults.Add(discoveryResult);
-                }
+                discoveryResults.Add(discoveryResult);
             }
             pluginService.PostDiscovery(token);
             return allPluginSucceeded;

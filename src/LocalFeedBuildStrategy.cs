@@ -38,7 +38,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             {
                 Logger.LogUserMessageForException(
                     MessageMetadata.CannotCreateFeedStageDirectory,
-                    Operation.Clean,
+                    Operation.Stage,
                     Duration.Stateful,
                     e,
                     null,

@@ -259,12 +259,14 @@ namespace NationalInstruments.PackageBuilder.Engine
             // Log every nested detailed exception first, then the current one
             Exception innerException = ex.InnerException;
             // Recurses first, so nested detailed exceptions are added before the outer one. This
-            // gives innermost-first order in the log.
+            // gives innermost-first order in the log. The recursion logs the rest of the chain, so
+            // the walk stops at the first nested detailed exception.
             while (innerException != null)
             {
                 if (innerException is DetailedException innerDetailedException)
                 {
                     LogDetailedException(innerDetailedException, operation, duration, source);
+                    break;
                 }
 
                 innerException = innerException.InnerException;

@@ -64,7 +64,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                         osName = version.Minor == 0 ? "2000" : "XP";
                         break;
 
-                    // Vista, 7, 8 & 10 return version 6
+                    // Vista, 7, 8 & 8.1 return version 6
                     case 6:
                         if (version.Minor == 0)
                         {
@@ -76,7 +76,11 @@ namespace NationalInstruments.PackageBuilder.Engine
                         }
                         else if (version.Minor == 2)
                         {
-                            osName = "10";
+                            osName = "8";
+                        }
+                        else if (version.Minor == 3)
+                        {
+                            osName = "8.1";
                         }
                         break;
                 }

@@ -23,7 +23,7 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// </summary>
     public enum PackageCategory
     {
-        [Display(Name = "Application Sofware")]
+        [Display(Name = "Application Software")]
         ApplicationSoftware,
 
         [Display(Name = "Programming Environments")]

@@ -92,9 +92,8 @@ namespace NationalInstruments.PackageBuilder.Engine
                 }
                 catch (Exception ex) when (ExceptionFilter.IO(ex))
                 {
-                    // Logs the inner exception with the outer message as the argument, and the
-                    // inner exception may be null.
-                    Logger.LogUserMessageForException(MessageMetadata.CannotCreateFeedStageDirectory, Operation.Stage, Duration.Stateful, ex.InnerException, null, new object[]{ex.Message});
+                    // Logs the exception with its message as the argument.
+                    Logger.LogUserMessageForException(MessageMetadata.CannotCreateFeedStageDirectory, Operation.Stage, Duration.Stateful, ex, null, new object[]{ex.Message});
                     throw new HandledException($"Break build: {MessageMetadata.CannotCreateFeedStageDirectory.Message}", ex);
                 }
             }, token);

@@ -53,10 +53,10 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// </summary>
     public async Task<IEnumerable<IPackage>> GetInstalledPackagesAsync(CancellationToken token)
     {
-      // The token is stored before the semaphore is taken and is read only when the lazy task
-      // first starts, so a retrieval may run with whichever token the most recent caller set.
-      _token = token;
+      // The token is stored once the semaphore is held, so a retrieval that this call starts runs
+      // with this caller's token.
       await _semaphore.WaitAsync();
+      _token = token;
       try
       {
         // Once the lazy task has completed, every later call returns the same enumeration without
@@ -82,10 +82,10 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// </summary>
     public async Task<IEnumerable<IPackage>> GetAvailablePackagesAsync(CancellationToken token)
     {
-      // The token is stored before the semaphore is taken and is read only when the lazy task
-      // first starts, so a retrieval may run with whichever token the most recent caller set.
-      _token = token;
+      // The token is stored once the semaphore is held, so a retrieval that this call starts runs
+      // with this caller's token.
       await _semaphore.WaitAsync();
+      _token = token;
       try
       {
         return await _availablePackages.Value;

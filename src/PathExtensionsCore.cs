@@ -271,8 +271,8 @@ namespace NationalInstruments.PackageBuilder.Engine
                     newPath = !IsDevice(basePath)
                         ? path.Insert(2, @"\")
                         : pathLength == 2
-                            ? NiLongPath.Combine(basePath.Substring(0, DevicePrefixLength), path, @"\")
-                            : NiLongPath.Combine(basePath.Substring(0, DevicePrefixLength), path.Substring(0, 2), @"\", path.Substring(2));
+                            ? basePath.Substring(0, DevicePrefixLength) + path + @"\"
+                            : basePath.Substring(0, DevicePrefixLength) + path.Substring(0, 2) + @"\" + path.Substring(2);
                 }
             }
             else

@@ -477,6 +477,12 @@ namespace NationalInstruments.PackageBuilder.Engine
             var newItem = oldItem.IsDiscoverable
                 ? await AddDiscoverableItemAsync(path, token, oldItemLocation)
                 : AddUndiscoverableItem(path, oldItemLocation);
+            // Both adds give null when the path is already in use; the refusal is logged and the
+            // old item stays as it was.
+            if (newItem == null)
+            {
+                return;
+            }
 
             // Reconnect disconnected distribution items to new source items that match.
             builder.ReconnectMatchingDisconnectedItems(oldItem, newItem);
@@ -584,9 +590,10 @@ namespace NationalInstruments.PackageBuilder.Engine
                     
                         var distributionGroup = GetDistributionGroup(deletedItem);
                         distributionGroup.Distributions.Remove(deletedItem);
-                        // Outside TestStand mode each distribution was given its own group when
-                        // added, so that group goes with it.
-                        if (!TestStandMode)
+                        // Outside TestStand mode a group left empty goes with its distribution;
+                        // a group that still holds others, such as one shared while the mode was
+                        // on, stays.
+                        if (!TestStandMode && distributionGroup.Distributions.Count == 0)
                             DistributionGroups.Remove(distributionGroup);
                     }
                     break;

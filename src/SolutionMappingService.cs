@@ -285,6 +285,9 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         private async Task SetPackageForPackageRelationshipsAsync(ISolution solution)
         {
+            // Every relationship is checked again now that all distributions are loaded, so the
+            // first pass's lines for packages that appear later in the list are dropped.
+            _cannotFindPackageDependencyMessages.Clear();
             foreach (var package in solution.Distributions.OfType<IPackage>())
             {
                 foreach (var packageRelationship in package.PackageRelationships)
@@ -690,7 +693,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                     package = await GetDistributionAsync(productDto.Package,
                         solution,
                         Enumerable.Empty<ISourceItem>(),
-                        solution.SaveLocation,
+                        NiLongPath.GetDirectoryName(solution.SaveLocation),
                         new Dictionary<DistributionItemDto, IDistributionItem>(),
                         warnings) as IPackage;
                     // Products containing packages not in the main solution must have a distinct description

@@ -250,8 +250,8 @@ namespace NationalInstruments.PackageBuilder.Engine
             try
             {
                 // Always reads the 32-bit registry view, whatever the bitness of the process.
-                var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                localKey = localKey.OpenSubKey(@"SOFTWARE\National Instruments\Common\Installer");
+                using var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+                using var localKey = baseKey.OpenSubKey(@"SOFTWARE\National Instruments\Common\Installer");
                 if (localKey != null)
                 {
                     var regValue = localKey.GetValue("NIDIR");
@@ -283,8 +283,8 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             try
             {
-                var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-                localKey = localKey.OpenSubKey(@"SOFTWARE\National Instruments\Common\Installer");
+                using var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+                using var localKey = baseKey.OpenSubKey(@"SOFTWARE\National Instruments\Common\Installer");
                 if (localKey != null)
                 {
                     var regValue = localKey.GetValue("NIDIR64");

@@ -34,6 +34,12 @@ public class PackageManagerTests
             File.AppendAllText(installedList, "\nPackage: acme-late\nVersion: 1.0.0\nArchitecture: windows_all\n");
             cache.ClearCache();
             Assert.Contains("acme-late", (await cache.GetInstalledPackagesAsync(CancellationToken.None)).Select(p => p.PackageName));
+
+            // Two callers at once: the retrieval runs with the token of the caller that started it.
+            cache.ClearCache();
+            var first = cache.GetInstalledPackagesAsync(CancellationToken.None);
+            var second = cache.GetInstalledPackagesAsync(new CancellationToken(true));
+            Assert.Equal(await first, await second);
         }
         finally
         {

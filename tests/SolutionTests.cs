@@ -108,6 +108,21 @@ public class SolutionTests
         var logged = engine.Logger.LogEntries.Count;
         await provider.TryLoadSolutionAsync(other);
         Assert.DoesNotContain(engine.Logger.LogEntries.Skip(logged), e => e.ToString().Contains("acme-missing"));
+
+        // A feed's package that is not among the distributions reads relative paths against the
+        // solution's folder.
+        var looseSolution = NewSolution(engine);
+        var looseInput = (await looseSolution.AddDiscoverableItemsAsync(new[] { engine.WriteFile(Path.Combine("in", "loose.txt")) }, CancellationToken.None)).Single();
+        var loose = (IPackage)NewDistribution<IPackage>(engine, looseSolution, "Loose");
+        engine.Resolve<Func<ISourceItem, string, IDistributionFileItem>>()(looseInput, destination).MoveToDistribution(loose);
+        var looseFeed = NewFeed<ILocalFeed>(engine, looseSolution, "Repo");
+        looseSolution.Feeds.Add(looseFeed);
+        looseFeed.AddProduct(NewProduct<LocalFeed>(engine, loose));
+        Assert.True(provider.TrySaveSolution(other, out _));
+        File.WriteAllText(other, File.ReadAllText(other).Replace(engine.Folder + Path.DirectorySeparatorChar, ""));
+        await provider.TryLoadSolutionAsync(other);
+        var looseProduct = (IPackageProduct)Assert.Single(Assert.Single(provider.Solution.Feeds).Products);
+        Assert.Equal(looseInput.AbsolutePath, Assert.Single(looseProduct.Package.DistributionItems).SourceItem.AbsolutePath);
     }
 
     [Fact]
@@ -136,6 +151,12 @@ public class SolutionTests
         Assert.Equal(new[] { package, sources }, Assert.Single(solution.DistributionGroups).Distributions);
         sources.Delete();
         Assert.Equal(new[] { package }, solution.Distributions);
+        Assert.Equal(new[] { package }, Assert.Single(solution.DistributionGroups).Distributions);
+        // Out of that mode, a group shared while it was on stays for the distributions left in it.
+        var docs = NewDistribution<ISourceDistribution>(engine, solution, "Docs");
+        solution.AddDistribution(docs);
+        solution.TestStandMode = false;
+        docs.Delete();
         Assert.Equal(new[] { package }, Assert.Single(solution.DistributionGroups).Distributions);
 
         package.Version = "1.2.3.4";
@@ -222,6 +243,14 @@ public class SolutionTests
         Assert.Equal(1, input.DistributionInclusionCount);
         file.Delete();
         Assert.Empty(second.DistributionItems);
+        Assert.Equal(0, input.DistributionInclusionCount);
+        // Replacing an item by index, or clearing the items, keeps the count.
+        second.DistributionItems.Add(file);
+        second.DistributionItems[0] = engine.Resolve<Func<string, string, IDistributionDirectoryItem>>()("Docs", Path.Combine(root.LogicalName, "Docs"));
+        Assert.Equal(0, input.DistributionInclusionCount);
+        second.DistributionItems[0] = file;
+        Assert.Equal(1, input.DistributionInclusionCount);
+        second.DistributionItems.Clear();
         Assert.Equal(0, input.DistributionInclusionCount);
 
         var drops = engine.Resolve<IDropBehaviorOverrides>();

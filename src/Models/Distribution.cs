@@ -40,7 +40,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
             RegisterValidationRules();
 
             Name = name;
-            DistributionItems = new ObservableCollection<IDistributionItem>();
+            DistributionItems = new DistributionItemCollection();
             // From here on, adding or removing an item keeps OwnerDistribution and the source
             // inclusion count in step with membership.
             DistributionItems.CollectionChanged += DistributionItemsOnCollectionChanged;
@@ -187,9 +187,10 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
                     }
                     break;
 
-                // Replace, Move and Reset are not handled. Clearing the collection therefore
-                // leaves owners and counts unchanged.
+                // Replace is a Remove of the old items, then an Add of the new ones. Clear removes
+                // the items one by one, so a Reset carries none; Move changes no owner or count.
                 case NotifyCollectionChangedAction.Remove:
+                case NotifyCollectionChangedAction.Replace:
                     foreach (var distributionItem in e.OldItems)
                     {
                         var distItem = distributionItem as IDistributionItem;
@@ -204,7 +205,25 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
                             distItem.OwnerDistribution = null;
                         }
                     }
+                    if (e.Action == NotifyCollectionChangedAction.Replace)
+                    {
+                        goto case NotifyCollectionChangedAction.Add;
+                    }
                     break;
+            }
+        }
+
+        /// <summary>
+        /// Clear removes the items one at a time, so the handler sees each removed item.
+        /// </summary>
+        private sealed class DistributionItemCollection : ObservableCollection<IDistributionItem>
+        {
+            protected override void ClearItems()
+            {
+                while (Count > 0)
+                {
+                    RemoveAt(Count - 1);
+                }
             }
         }
 

@@ -442,9 +442,10 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
                         // GetDistributionGroup is assumed to find a group; a null result throws
                         // here.
                         distributionGroup.Distributions.Remove(deletedDistribution);
-                        // Outside TestStandMode each distribution has its own group, so the group
-                        // goes with it; in that mode the shared group stays even when empty.
-                        if (!TestStandMode)
+                        // Outside TestStandMode a group left empty goes with its distribution; a
+                        // group that still holds others, such as one shared while the mode was on,
+                        // stays. In that mode the shared group stays even when empty.
+                        if (!TestStandMode && distributionGroup.Distributions.Count == 0)
                         {
                             DistributionGroups.Remove(distributionGroup);
                         }
