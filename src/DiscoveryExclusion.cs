@@ -7,7 +7,8 @@ namespace NationalInstruments.PackageBuilder.Engine
 {
     /// <summary>
     /// Cuts excluded items out of the dependency trees of discovery results. The results
-    /// themselves stay, because callers pair them with their inputs by position.
+    /// themselves stay, because callers pair them with their inputs by position; an input that
+    /// gave no result holds its place with null, which is skipped.
     /// </summary>
     public class DiscoveryExclusion : IDiscoveryExclusion
     {
@@ -22,7 +23,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         {
             // Dependencies can form cycles, so each item is walked once.
             var visitedItems = new HashSet<ISourceItem>(ObjectReferenceEqualityComparer<ISourceItem>.Default);
-            var pendingItems = new Stack<ISourceItem>(inputItem);
+            var pendingItems = new Stack<ISourceItem>(inputItem.Where(item => item != null));
             while (pendingItems.Count > 0)
             {
                 token.ThrowIfCancellationRequested();

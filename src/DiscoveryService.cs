@@ -74,7 +74,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             DiscoverDependencies(inputItems, token, out discoveryResults);
             // Exclusion runs after discovery and before merging, so excluded items never reach the
             // solution or the change logs.
-            _discoveryExclusion.Exclude(discoveryResults.Where(result => result != null), token);
+            _discoveryExclusion.Exclude(discoveryResults, token);
             MergeSourceItemsWithDiscoveryResults(inputItems, discoveryResults, mergeData);
 
             // Reference counts are recalculated from the non-missing inputs plus every item

@@ -58,7 +58,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             var allPluginSucceeded = DiscoverDependenciesFromPlugins(inputItems, token, out var discoveryResults);
             // Exclusions are applied before merging, so excluded results never reach the graph or
             // the change log.
-            discoveryExclusion.Exclude(discoveryResults.Where(result => result != null), token);
+            discoveryExclusion.Exclude(discoveryResults, token);
             // inputItems is enumerated again here after discovery, so it must yield the same items
             // in the same order both times.
             MergeSourceItemsWithDiscoveryResults(inputItems, discoveryResults, mergeData);
