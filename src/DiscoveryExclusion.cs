@@ -19,11 +19,11 @@ namespace NationalInstruments.PackageBuilder.Engine
             _exclusionInfo = exclusionInfo;
         }
 
-        public void Exclude(IEnumerable<ISourceItem> inputItem, CancellationToken token)
+        public void Exclude(IEnumerable<ISourceItem> discoveryResults, CancellationToken token)
         {
             // Dependencies can form cycles, so each item is walked once.
             var visitedItems = new HashSet<ISourceItem>(ObjectReferenceEqualityComparer<ISourceItem>.Default);
-            var pendingItems = new Stack<ISourceItem>(inputItem.Where(item => item != null));
+            var pendingItems = new Stack<ISourceItem>(discoveryResults.Where(item => item != null));
             while (pendingItems.Count > 0)
             {
                 token.ThrowIfCancellationRequested();

@@ -57,7 +57,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         public virtual bool IsFile(string path)
         {
             // GetAttributes is only reached once FileExists is true.
-            return FileExists(path) && !((FileAttributes)NiLongPathFile.GetAttributes(path)).HasFlag(FileAttributes.Directory);
+            return FileExists(path) && !NiLongPathFile.GetAttributes(path).HasFlag(FileAttributes.Directory);
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <returns>True if the path is an existing directory.</returns>
         public virtual bool IsDirectory(string path)
         {
-            return DirectoryExists(path) && ((FileAttributes)NiLongPathFile.GetAttributes(path)).HasFlag(FileAttributes.Directory);
+            return DirectoryExists(path) && NiLongPathFile.GetAttributes(path).HasFlag(FileAttributes.Directory);
         }
 
         /// <summary>
@@ -131,8 +131,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         {
             // Throws when the file has no version resource (FileVersion is null) or the string is
             // not in Version format.
-            var fileVer = new Version(FileVersionInfo.GetVersionInfo(path).FileVersion);
-            return fileVer;
+            return new Version(FileVersionInfo.GetVersionInfo(path).FileVersion);
         }
 
         /// <summary>

@@ -9,6 +9,6 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// </summary>
     public interface IDiscoveryExclusion
     {
-        void Exclude(IEnumerable<ISourceItem> inputItem, CancellationToken token);
+        void Exclude(IEnumerable<ISourceItem> discoveryResults, CancellationToken token);
     }
 }

@@ -253,9 +253,9 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <summary>
         /// Reads a line of text from the current stream and returns the data as a string.
         /// </summary>
-        /// <param name="fileStream">The <see cref="StreamReader"/> to read from.</param>
+        /// <param name="streamReader">The <see cref="StreamReader"/> to read from.</param>
         /// <returns>The next line from the input stream, or null if the end of the input stream is reached.</returns>
-        string ReadLine(StreamReader fileStream);
+        string ReadLine(StreamReader streamReader);
 
         /// <summary>
         /// Writes a line of text to the current stream, including several new lines before and after.

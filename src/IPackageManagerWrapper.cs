@@ -48,7 +48,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             CancellationToken token,
             IEnumerable<string> inlinePackagePaths = null,
             bool includeEulas = false,
-            bool supressUserMessages = false);
+            bool suppressUserMessages = false);
 
         /// <summary>
         /// Download the given packages from the feed and all their dependencies to the destination directory

@@ -7,7 +7,7 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// </summary>
     public interface IStagePaths
     {
-        string GetTargetStagePath(string arg1, string arg2);
+        string GetTargetStagePath(string stageDirectory, string destinationRelativePath);
         /// <summary>
         /// Full path of a distribution's stage directory.
         /// </summary>

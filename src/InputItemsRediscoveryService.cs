@@ -207,11 +207,11 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         private void MergeMatchingItems(ISourceItem currentItem, IEnumerable<ISourceItem> matchingItems, DiscoveryMergeTrackingData mergeData)
         {
-            foreach (var matchingTempItemDepedency in matchingItems)
+            foreach (var matchingTempItemDependency in matchingItems)
             {
                 // Looks up the instance already held by currentItem that is equal to the
                 // discovered one, so the merge goes into the existing object.
-                var item = currentItem.DependentItems.First(i => i.Equals(matchingTempItemDepedency));
+                var item = currentItem.DependentItems.First(i => i.Equals(matchingTempItemDependency));
                 // Refresh runs before the IsMissing check, so an item that has since appeared on
                 // disk is registered and reconnected in this run.
                 item.Refresh();
@@ -220,7 +220,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                     mergeData.KnownItems.Add(item.AbsolutePath, item);
                     ReconnectDistributionItems(mergeData, item);
                 }
-                MergeSourceItems(item, matchingTempItemDepedency, mergeData);
+                MergeSourceItems(item, matchingTempItemDependency, mergeData);
             }
         }
 

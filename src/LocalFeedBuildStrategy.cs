@@ -20,8 +20,8 @@ namespace NationalInstruments.PackageBuilder.Engine
             ILogger logger,
             IDirectoryManager directoryManager,
             IAnalyzer<ILocalFeed> feedAnalyzer,
-            IAnalyzer<IProduct> proAnalyzer)
-            : base(fileSystemAccessor, logger, directoryManager, feedAnalyzer, proAnalyzer) =>
+            IAnalyzer<IProduct> productAnalyzer)
+            : base(fileSystemAccessor, logger, directoryManager, feedAnalyzer, productAnalyzer) =>
             (_solutionProvider, _packageManagerWrapper) = (solutionProvider, packageManagerWrapper);
 
         protected override async Task StageAsync(ILocalFeed feed, CancellationToken token)
@@ -295,7 +295,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 // Cached files are copied before dependencies are fetched, and both steps receive
                 // the same list and target folder.
                 await _packageManagerWrapper.CopyPackageFilesFromLocalCacheAsync(packagesToDownload, feedStageDirectoryFullPath, token).ConfigureAwait(false);
-                await _packageManagerWrapper.GetDependenciesAsync(packagesToDownload, feedStageDirectoryFullPath, token, supressUserMessages: true).ConfigureAwait(false);
+                await _packageManagerWrapper.GetDependenciesAsync(packagesToDownload, feedStageDirectoryFullPath, token, suppressUserMessages: true).ConfigureAwait(false);
             }
             catch (DetailedException e)
             {
@@ -317,8 +317,8 @@ namespace NationalInstruments.PackageBuilder.Engine
             var failedStagedList = itemsFailedToStage.ToList();
             if (failedStagedList.Any())
             {
-                var message = LogDetails.CreateList(null, failedStagedList);
-                Logger.LogMessage(MessageMetadata.FilesFailedToCopy, Operation.Stage, Duration.Stateful, logMessageParameters: new object[] { failedStagedList.Count }, logDetails: message, source: feedName);
+                var logDetails = LogDetails.CreateList(null, failedStagedList);
+                Logger.LogMessage(MessageMetadata.FilesFailedToCopy, Operation.Stage, Duration.Stateful, logMessageParameters: new object[] { failedStagedList.Count }, logDetails: logDetails, source: feedName);
                 throw new HandledException($"Break build: {MessageMetadata.FilesFailedToCopy.Message}");
             }
         }

@@ -92,9 +92,6 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         public static LogDetails CreateTable(IEnumerable<string> headers, IEnumerable<ILogDetailData> roots)
         {
-            // The header count is computed but not used. The headers go through unchanged.
-            int headerCount = headers.Count();
-
             return new LogDetails(headers, roots);
         }
 

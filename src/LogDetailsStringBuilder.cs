@@ -103,8 +103,8 @@ namespace NationalInstruments.PackageBuilder.Engine
                                                            child.Children.Any(x => x.IsAdditionalDetail);
                     if (!_showAdditionalDetails && treatChildrenAsAdditionalDetails)
                     {
-                        // The " […]" marker shows that hidden details exist beneath this row.
-                        _stringBuilder.Append(" […]");
+                        // The ellipsis marker shows that hidden details exist beneath this row.
+                        _stringBuilder.Append(LogEntry.AdditionalDetailsEllipsis);
                     }
                     _stringBuilder.AppendLine();
                     

@@ -50,22 +50,20 @@ namespace NationalInstruments.PackageBuilder.Engine
             {
                 currentException = exceptionList.Pop();
 
-                LogDetailData logDetails = new LogDetailData(
+                LogDetailData detailData = new LogDetailData(
                     values: new[] { currentException.Message },
                     children: previousDetails == null ? Array.Empty<ILogDetailData>() : new[] { previousDetails },
                     isCollapsedInErrorPaneByDefault: true,
                     isAdditionalDetail: false,
                     childrenAreAdditionalDetails: isParentAdditionalDetail,
                     onlyShowPathFileNameByDefault: false);
-                var message = LogDetails.CreateList(null,
-                    new[] { logDetails });
 
                 // Replaced on each pass, so only the final, outermost node remains. Any details
                 // passed to the constructor are discarded once there is at least one exception to
                 // convert.
-                Details = message;
+                Details = LogDetails.CreateList(null, new[] { detailData });
 
-                previousDetails = logDetails;
+                previousDetails = detailData;
                 // The flag read from this exception applies to the node built in the next pass,
                 // its parent. The first, innermost node always gets true.
                 isParentAdditionalDetail = GetExceptionIsAdditionalDetail(currentException);
@@ -148,8 +146,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 stringBuilder.AppendLine("      Stack Trace:\n   " + exceptionToLog.StackTrace);
             }
 
-            string formattedExceptionMessage = stringBuilder.ToString();
-            return formattedExceptionMessage;
+            return stringBuilder.ToString();
         }
 
         /// <inheritdoc />

@@ -309,8 +309,8 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// </summary>
         public void LogExceptionInternally(string logText, Exception ex)
         {
-            // The cast picks the Type overload, which adds no type line to the text.
-            var entry = new LogEntry(logText, ex, (Type)null);
+            // A null type adds no type line to the text.
+            var entry = new LogEntry(logText, ex, null);
             AddLogEntry(entry);
         }
 

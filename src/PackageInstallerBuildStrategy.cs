@@ -27,7 +27,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <param name="logger"></param>
         /// <param name="directoryManager"></param>
         /// <param name="feedAnalyzer"></param>
-        /// <param name="proAnalyzer"></param>
+        /// <param name="productAnalyzer"></param>
         public PackageInstallerBuildStrategy(
             ISolutionProvider solutionProvider,
             IPackageManagerWrapper<IPackage, IFeed> packageManagerWrapper,
@@ -35,8 +35,8 @@ namespace NationalInstruments.PackageBuilder.Engine
             ILogger logger,
             IDirectoryManager directoryManager,
             IAnalyzer<IPackageInstaller> feedAnalyzer,
-            IAnalyzer<IProduct> proAnalyzer
-            ) : base(fileSystemAccessor, logger, directoryManager, feedAnalyzer, proAnalyzer)
+            IAnalyzer<IProduct> productAnalyzer
+            ) : base(fileSystemAccessor, logger, directoryManager, feedAnalyzer, productAnalyzer)
         {
             // Only stores the dependencies; all filesystem work happens in StageAsync and
             // ConstructAsync.

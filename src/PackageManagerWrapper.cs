@@ -84,7 +84,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             CancellationToken token,
             IEnumerable<string> inlinePackagePaths = null,
             bool includeEulas = false,
-            bool supressUserMessages = false) =>
+            bool suppressUserMessages = false) =>
             RunAsync(pm => pm.CopyPackages(packageNames, destinationDirectory, true, inlinePackagePaths), token);
 
         public Task DownloadPackagesAsync(
