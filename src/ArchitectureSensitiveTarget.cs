@@ -28,9 +28,9 @@ namespace NationalInstruments.PackageBuilder.Engine
             // throws instead of defaulting to visible.
             switch (architecture)
             {
-                case "windows_all":
+                case PackageArchitectureValue.All:
                     return IsVisibleOnAnyCpu;
-                case "windows_x64":
+                case PackageArchitectureValue.X64:
                     return IsVisibleOn64Bit;
                 default:
                     throw new ArgumentException("Unexpected package architecture value");

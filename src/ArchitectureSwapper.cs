@@ -20,9 +20,9 @@ namespace NationalInstruments.PackageBuilder.Engine
             // windows_all.
             switch (architecture)
             {
-                case "windows_x64":
+                case PackageArchitectureValue.X64:
                     return PackageArchitecture.windows_x64;
-                case "windows_all":
+                case PackageArchitectureValue.All:
                     return PackageArchitecture.windows_all;
                 default:
                     return PackageArchitecture.windows_all;

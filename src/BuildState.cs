@@ -70,7 +70,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             // Whole minutes keep the hours, so an action that runs 1 h 2 min 3.45 s shows as
             // "62:03.45".
             var elapsedTime = DateTime.Now - _dateTimeActionStarted;
-            string strElapsedTime = $"{(int)elapsedTime.TotalMinutes:00}:" + elapsedTime.ToString($"ss{@"\."}ff", CultureInfo.InvariantCulture);
+            string strElapsedTime = $"{(int)elapsedTime.TotalMinutes:00}:" + elapsedTime.ToString(@"ss\.ff", CultureInfo.InvariantCulture);
             string strSummary;
 
             // Discover reports only whether it was canceled, never success or failure counts.
@@ -82,9 +82,9 @@ namespace NationalInstruments.PackageBuilder.Engine
             }
             else
             {
-                strSummary = $"======= {UserInitiatedActionConverter.GetAction(_userInitiatedAction)}: {_successes} {"Succeeded"}, " +
-                             $"{_failures} {"Failed"}, " +
-                             $"{_canceled} {"Canceled"} (elapsed time {strElapsedTime}) =======";
+                strSummary = $"======= {UserInitiatedActionConverter.GetAction(_userInitiatedAction)}: {_successes} {PublicStrings.Succeeded}, " +
+                             $"{_failures} {PublicStrings.Failed}, " +
+                             $"{_canceled} {PublicStrings.Canceled} (elapsed time {strElapsedTime}) =======";
             }
 
             _logger.Info(strSummary, Operation.Build);
@@ -254,7 +254,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             // Numbering starts at 1: the first entry after RecordActionStart is "1)".
             var index = _summary.Count + 1;
-            var header = $"{index}) Package '{package.DisplayName}' {"Build"} detailed summary";
+            var header = $"{index}) Package '{package.DisplayName}' {PublicStrings.Build} detailed summary";
             var statusLog = new LogEntryPayload() { Text = header, Details = summaryDetails };
             _summary.Add(statusLog);
         }
@@ -310,7 +310,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             var summaryDetails = LogDetails.CreateTable(deployStateDetails);
 
             var index = _summary.Count + 1;
-            var header = $"{index}) {FeedConverter.GetFeedType(feed)} '{feed.Name}' {"Build"} detailed summary";
+            var header = $"{index}) {FeedConverter.GetFeedType(feed)} '{feed.Name}' {PublicStrings.Build} detailed summary";
             var statusLog = new LogEntryPayload() { Text = header, Details = summaryDetails };
             _summary.Add(statusLog);
         }

@@ -35,7 +35,7 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// <summary>
     /// Gets the name of the plugin to show in a userinterface context.
     /// </summary>
-    public string Name { get; } = "Failed Product Support";
+    public string Name { get; } = SharedEngineStrings.FailedPluginName;
 
     /// <summary>
     /// Gets the original plugin which failed to initialize.

@@ -227,7 +227,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 }
                 catch (InvalidOperationException e)
                 {
-                    var message = "Could not find an installed copy of '{0}'.".FormatUserText(pr.PackageName);
+                    var message = PublicStrings.CannotFindNonRequiredPackage.FormatUserText(pr.PackageName);
                     Logger.Warn(message, Operation.Stage, Duration.Stateful, e, 0 );
                 }
             }

@@ -154,7 +154,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 _solutionLogWriter = _fileSystemAccessor.GetFileStreamWriter(UserLogFilePath, false);
                 _solutionLogWriter.AutoFlush = true;
 
-                string info = "Solution log file opened: {0}".FormatUserText(UserLogFilePath);
+                string info = PublicStrings.SolutionLogFileOpened.FormatUserText(UserLogFilePath);
                 // Written after the writer is set, so the solution log starts with its own open
                 // message.
                 Info(info, Operation.None, Duration.Transient);
@@ -359,7 +359,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
         private void StopSolutionLoggingInternal()
         {
-            string info = "Solution log file closed: {0}".FormatUserText(UserLogFilePath);
+            string info = PublicStrings.SolutionLogFileClosed.FormatUserText(UserLogFilePath);
             // Logged before the writer closes, so the closing line reaches the solution file.
             Info(info, Operation.None, Duration.Transient);
 
@@ -476,7 +476,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 osVersionInformation
             }, false);
 
-            Info("System summary", Operation.Build, Duration.Transient, 0, null, table);
+            Info(PublicStrings.SystemSummary, Operation.Build, Duration.Transient, 0, null, table);
         }
 
         /// <summary>

@@ -33,10 +33,10 @@ namespace NationalInstruments.PackageBuilder.Engine
                     CultureInfo.InvariantCulture
                 ) != 0)          
             {          
-                return "64-bit";
+                return SharedEngineStrings.Bit64;
             } 
 
-            return "32-bit";
+            return SharedEngineStrings.Bit32;
         }
 
         public static string GetOsInfo()
@@ -94,8 +94,8 @@ namespace NationalInstruments.PackageBuilder.Engine
             }
 
             // Append process size.
-            string proceccSize = _environmentAccessor.Is64BitOperatingSystem ? "64-bit" : "32-bit";
-            osName = osName + " " + proceccSize;
+            string processSize = _environmentAccessor.Is64BitOperatingSystem ? SharedEngineStrings.Bit64 : SharedEngineStrings.Bit32;
+            osName = osName + " " + processSize;
 
             return osName;
         }

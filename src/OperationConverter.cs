@@ -10,20 +10,20 @@ namespace NationalInstruments.PackageBuilder.Engine
             switch (operation)
             {
                 case Operation.Discover:
-                    return "Discover";
+                    return PublicStrings.Discover;
                 case Operation.Analyze:
-                    return "Analyze";
+                    return PublicStrings.Analyze;
                 case Operation.Clean:
-                    return "Clean";
+                    return PublicStrings.Clean;
                 case Operation.Stage:
-                    return "Stage";
+                    return PublicStrings.Stage;
                 case Operation.Pack:
-                    return "Pack";
+                    return PublicStrings.Pack;
                 // Build and Deploy have user-facing names that differ from the enum names.
                 case Operation.Build:
-                    return "Build Packages";
+                    return PublicStrings.BuildPackages;
                 case Operation.Deploy:
-                    return "Build Installers & Repositories";
+                    return PublicStrings.Deploy;
                 // Values not listed give an empty string instead of throwing.
                 default:
                     return string.Empty;

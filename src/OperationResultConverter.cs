@@ -10,11 +10,11 @@ namespace NationalInstruments.PackageBuilder.Engine
             switch (status)
             {
                 case OperationResult.Canceled:
-                    return "Canceled";
+                    return PublicStrings.Canceled;
                 case OperationResult.Failure:
-                    return "Failed";
+                    return PublicStrings.Failed;
                 case OperationResult.Success:
-                    return "Succeeded";
+                    return PublicStrings.Succeeded;
                 // Any other result value gives an empty string.
                 default:
                     return string.Empty;

@@ -259,7 +259,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             // A package in the "Infrastructure" section is marked as not user-visible; every other
             // package is marked visible.
-            var userVisible = ToPackageBool(!package.HasSection("Infrastructure"));
+            var userVisible = ToPackageBool(!package.HasSection(PackageSectionValue.Infrastructure));
             controlLines.Add($"XB-UserVisible: {userVisible}");
 
             var releaseNotes = package.GetReleaseNotesForControlFile();
@@ -306,7 +306,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// </summary>
         private static string ToPackageBool(bool value)
         {
-            return value ? "yes" : "no";
+            return value ? PackageBoolValue.True : PackageBoolValue.False;
         }
 
         /// <summary>

@@ -94,7 +94,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                         {
                             // Only "yes", in any letter case, counts as visible; any other value
                             // or none gives false.
-                            var visibleForRuntimeDeployment = pm.GetAttribute("VisibleForRuntimeDeployment", CultureInfo.InvariantCulture).OrdinalEquals("yes", ignoreCase: true);
+                            var visibleForRuntimeDeployment = pm.GetAttribute("VisibleForRuntimeDeployment", CultureInfo.InvariantCulture).OrdinalEquals(PackageBoolValue.True, ignoreCase: true);
 
                             // Fallback previosly exported packages
                             return compatibilityVersion < _visibleForRuntimeDeploymentCompatibilityVersion

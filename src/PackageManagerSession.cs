@@ -282,7 +282,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 // plus a pointer to its log folder.
                 string description = packageManager.GetErrorDescription(ex.Error, CultureInfo.CurrentUICulture);
                 var message =
-                    "NI Package Manager: " + description + "\n\nFor more error details, refer to NI Package Manager log files located in the %LocalAppData%\\National Instruments\\NI Package Manager\\Logs directory.";
+                    PublicStrings.Nipm + description + "\n\n" + PublicStrings.NipmMoreInformation;
 
                 var packageLogDetails = LogDetails.CreateString(details: message);
 

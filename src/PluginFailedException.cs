@@ -24,7 +24,7 @@ namespace NationalInstruments.PackageBuilder.Engine
     {
       // Every exception built with a message sets this key to false in Data; the parameterless and
       // serialization constructors do not set it.
-      Data["isAdditionalDetailKey"] = false;
+      Data[LogEntry.ExceptionIsAdditionalDetailKey] = false;
     }
 
     /// <summary>
@@ -35,7 +35,7 @@ namespace NationalInstruments.PackageBuilder.Engine
     public PluginFailedException(string message, System.Exception innerException)
       : base(message, innerException)
     {
-      Data["isAdditionalDetailKey"] = false;
+      Data[LogEntry.ExceptionIsAdditionalDetailKey] = false;
     }
 
     /// <summary>

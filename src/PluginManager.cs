@@ -200,7 +200,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             if (plugin == null)
             {
-                details = StringExtensions.FormatUserText("No support found for: '{0}'", path);
+                details = StringExtensions.FormatUserText(PublicStrings.NoPluginFound, path);
                 return false;
             }
 

@@ -125,7 +125,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
                 // The count comes from the log details' roots rather than from the query, so it
                 // matches what the log shows.
-                var messageText = (count == 1) ? "No processing or modification on 1 file" : "No processing or modification on {0} files".FormatUserText(count);
+                var messageText = (count == 1) ? PublicStrings.FileIncludedWithoutProcessing : PublicStrings.FilesIncludedWithoutProcessing.FormatUserText(count);
 
                 _logger.Info(messageText, Operation.Stage, Duration.Transient, 0, null, ld);
             }

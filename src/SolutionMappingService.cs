@@ -157,7 +157,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 out sourceRootExists);
             if (!sourceRootExists)
             {
-                string warningMessage = "The source item '{0}' is located in a source root directory that could not be resolved.".FormatUserText(sourceItemDto.RelativePath);
+                string warningMessage = PublicStrings.SourceItemLogicalPathCannotBeResolved.FormatUserText(sourceItemDto.RelativePath);
                 warnings.Add(warningMessage);
             }
 
@@ -209,14 +209,14 @@ namespace NationalInstruments.PackageBuilder.Engine
             {
                 if (!_pluginManager.IsFileSupportedByNonFailedPlugin(sourceItem.AbsolutePath))
                 {
-                    _logger.Internal("No support found for: '{0}'".FormatUserText(sourceItem.AbsolutePath));
+                    _logger.Internal(PublicStrings.NoPluginFound.FormatUserText(sourceItem.AbsolutePath));
                 }
                 if (!sourceItem.GetParentFileItems().Any() &&
                     sourceItem.DependentItems.Any() &&
                     !sourceItem.IsVirtual && !sourceItem.IsDirectory &&
                     !_pluginManager.IsFileSupportedByNonFailedPlugin(sourceItem.AbsolutePath))
                 {
-                    string warningMessage = "Package Builder will not be able to perform discovery on the following source item: '{0}'".FormatUserText(sourceItem.AbsolutePath);
+                    string warningMessage = PublicStrings.PathCannotBeDiscovered.FormatUserText(sourceItem.AbsolutePath);
                     warnings.Add(warningMessage);
                 }
             }
@@ -275,7 +275,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 }
                 else
                 {
-                    string warningMessage = "The shortcut `{0}` targets the package item `{1}` that could not be found. The shortcut was removed."
+                    string warningMessage = PublicStrings.ShortcutTargetNotFound
                         .FormatUserText(shortcutItemModel.DestinationRelativePath, shortcutItemDto.Target.DestinationRelativePath);
                     shortcutItemModel.Delete();
                     warnings.Add(warningMessage);
@@ -326,7 +326,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             if (packageRelationship.Package == null)
             {
-                return "The package '{0}' references the missing package '{1}' with a relation of '{2}'"
+                return PublicStrings.PackageDependencyNotFound
                     .FormatUserText(package.PackageName, packageRelationship.PackageName, packageRelationship.Relation);
             }
 
@@ -387,7 +387,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 if (!_targetRootDirectoryMapper.TargetRootExists(customExecuteDto.RootLogicalName))
                 {
                     string warning =
-                        "The custom execute '{0}\\{1} {2}' is located in a source root directory that could not be resolved. The custom execute item was removed."
+                        PublicStrings.CustomExecuteRootLogicalNameCannotBeResolved
                             .FormatUserText(customExecuteDto.RootLogicalName, customExecuteDto.ExeName,
                                 customExecuteDto.Arguments);
                     warnings.Add(warning);
@@ -422,7 +422,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 if (!_targetRootDirectoryMapper.TargetRootExists(distributionItemDto.DestinationRelativePath))
                 {
                     string warning =
-                        "The package item '{0}' is configured to deploy to a target root directory that could not be resolved. The package item was removed."
+                        PublicStrings.DistributionItemLogicalPathCannotBeResolved
                             .FormatUserText(distributionItemDto.DestinationRelativePath);
                     warnings.Add(warning);
                 }
@@ -494,7 +494,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             foreach (ConfigurationOptionDto configurationOptionDto in configurationOptionsDto)
             {
                 string warningMessage =
-                    "Package Builder could not read the '{0}' setting from the solution."
+                    PublicStrings.PluginOptionsCannotBeResolved
                         .FormatUserText(configurationOptionDto.Definition.Name);
                 IConfigurationOption? configurationOption =
                     configurationOptions.FirstOrDefault(o =>

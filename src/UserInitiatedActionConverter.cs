@@ -10,19 +10,19 @@ namespace NationalInstruments.PackageBuilder.Engine
             switch (userInitiatedAction)
             {
                 case UserInitiatedAction.Discover:
-                    return "Discover";
+                    return PublicStrings.Discover;
                 case UserInitiatedAction.Analyze:
-                    return "Analyze";
+                    return PublicStrings.Analyze;
                 case UserInitiatedAction.Clean:
-                    return "Clean";
+                    return PublicStrings.Clean;
                 case UserInitiatedAction.BuildPackages:
-                    return "Build Packages";
+                    return PublicStrings.BuildPackages;
                 // DeployFeeds and BuildPackages share their text with the matching Operation
                 // values.
                 case UserInitiatedAction.DeployFeeds:
-                    return "Build Installers & Repositories";
+                    return PublicStrings.Deploy;
                 case UserInitiatedAction.BuildSolution:
-                    return "Build Solution";
+                    return PublicStrings.Solution;
                 // Values not listed give an empty string.
                 default:
                     return string.Empty;
