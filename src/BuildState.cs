@@ -45,7 +45,6 @@ namespace NationalInstruments.PackageBuilder.Engine
             _canceled = 0;
 
             _summary.Clear();
-            _userInitiatedAction = userInitiatedAction;
 
             // Errors from the previous action are cleared so they are not attributed to this one.
             _logger.ClearErrors();

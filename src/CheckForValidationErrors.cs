@@ -31,12 +31,12 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             if (errs.Any())
             {
-                foreach (var propertyName in errs)
+                foreach (var propertyErrors in errs)
                 {
                     // Each error line is prefixed with the localized property name, giving one
                     // line per error, such as "Name: value is required".
-                    var localizedPropertyName = PublicStrings.PropertyNames.GetLocalizedString(modelItem.GetType(), propertyName.Key);
-                    foreach (var propertyError in propertyName.Value)
+                    var localizedPropertyName = PublicStrings.PropertyNames.GetLocalizedString(modelItem.GetType(), propertyErrors.Key);
+                    foreach (var propertyError in propertyErrors.Value)
                     {
                         errors.Add($"{localizedPropertyName}: {propertyError}");
                     }
@@ -46,8 +46,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 // for parameters on a clean item.
                 var mainMessage = FormatMainMessage(modelItem, out var mainMessageParameters);
 
-                var analysisReport = new AnalysisReport(mainMessage, LogDetails.CreateList(errors, false), mainMessageParameters);
-                return analysisReport;
+                return new AnalysisReport(mainMessage, LogDetails.CreateList(errors, false), mainMessageParameters);
             }
             // No errors yields null, which the analyzer treats as nothing to log.
             return null;

@@ -336,18 +336,18 @@ namespace NationalInstruments.PackageBuilder.Engine
 
                 // The children are copied first because the recursive call may replace entries in
                 // newItem.DependentItems.
-                foreach (var oldDependentItem in newItem.DependentItems.ToArray())
+                foreach (var newDependentItem in newItem.DependentItems.ToArray())
                 {
-                    if (!oldDependentItem.IsMissing)
+                    if (!newDependentItem.IsMissing)
                     {
-                        mergeData.DiscoveryDependencyChanges.AddedDependencies.Add(new SourceItemDependency(parent: newItem, child: oldDependentItem));
+                        mergeData.DiscoveryDependencyChanges.AddedDependencies.Add(new SourceItemDependency(parent: newItem, child: newDependentItem));
                     }
                     else
                     {
-                        mergeData.DiscoveryDependencyChanges.MissingDependencies.Add(new SourceItemDependency(parent: newItem, child: oldDependentItem));
+                        mergeData.DiscoveryDependencyChanges.MissingDependencies.Add(new SourceItemDependency(parent: newItem, child: newDependentItem));
                     }
 
-                    MergeNewReference(newItem, oldDependentItem, mergeData);
+                    MergeNewReference(newItem, newDependentItem, mergeData);
                 }
             }
         }

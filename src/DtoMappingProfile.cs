@@ -163,12 +163,11 @@ namespace NationalInstruments.PackageBuilder.Engine
             //
             CreateMap<IFeed, FeedDto>()
                 .ForMember(dto => dto.Uri, 
-                    m => m.MapFrom((model, dto, destDto, context) =>
+                    m => m.MapFrom((model, dto, destMember, context) =>
                     {
                         // Feed URIs are kept as output directories on the model, so the saved Uri
                         // follows the same relative path rule as distributions.
-                        var modelOutputDirectory = model.OutputDirectory;
-                        return ResolveModelOutputDirectoryRootDirectory(sourceRootDirectoryMapper, modelOutputDirectory, context);
+                        return ResolveModelOutputDirectoryRootDirectory(sourceRootDirectoryMapper, model.OutputDirectory, context);
                     })
                 )
                 .Include<ILocalFeed, LocalFeedDto>()
@@ -191,12 +190,11 @@ namespace NationalInstruments.PackageBuilder.Engine
                     .ForMember(lf => lf.Name, mc => mc.Ignore())
                     .ForMember(lf => lf.Products, m => m.Ignore())
                     .ForMember(model => model.OutputDirectory, 
-                        m => m.MapFrom((dto, model, destDto, context) =>
+                        m => m.MapFrom((dto, model, destMember, context) =>
                         {
                             // Loading reverses the save step: the Uri holds a path relative to the
                             // project folder, and it becomes the model's absolute OutputDirectory.
-                            var uri = dto.Uri;
-                            return ResolveDtoOutputDirectoryRootDirectory(sourceRootDirectoryMapper, uri, context);
+                            return ResolveDtoOutputDirectoryRootDirectory(sourceRootDirectoryMapper, dto.Uri, context);
                         })
                     )
             ;
@@ -214,12 +212,11 @@ namespace NationalInstruments.PackageBuilder.Engine
                 .ReverseMap()
                     .ForMember(pi => pi.Products, m => m.Ignore())
                     .ForMember(model => model.OutputDirectory,
-                        m => m.MapFrom((dto, model, destDto, context) =>
+                        m => m.MapFrom((dto, model, destMember, context) =>
                         {
                             // Same reversal as for local feeds; the installer's Uri is its output
                             // directory.
-                            var uri = dto.Uri;
-                            return ResolveDtoOutputDirectoryRootDirectory(sourceRootDirectoryMapper, uri, context);
+                            return ResolveDtoOutputDirectoryRootDirectory(sourceRootDirectoryMapper, dto.Uri, context);
                         })
                     )
             ;
@@ -235,8 +232,8 @@ namespace NationalInstruments.PackageBuilder.Engine
             // e.g. OnDiskInstallerProduct
             //
             CreateMap<IOnDiskInstallerProduct, OnDiskInstallerProductDto>()
-                .ForMember(model => model.Path,
-                    m => m.MapFrom((model, dto, destDto, context) => PathExtensions.MakeRelativePathTo(context.Items["SaveLocation"] as string, model.Path))
+                .ForMember(dto => dto.Path,
+                    m => m.MapFrom((model, dto, destMember, context) => PathExtensions.MakeRelativePathTo(context.Items["SaveLocation"] as string, model.Path))
                 )
                 .ReverseMap()
                 .ConstructUsing((dto, context) =>
@@ -275,12 +272,11 @@ namespace NationalInstruments.PackageBuilder.Engine
                     .ForMember(sd => sd.DistributionItems, m => m.Ignore())
                     .ForMember(sd => sd.PluginConfigurationOptions, m => m.Ignore())
                     .ForMember(model => model.OutputDirectory,
-                        m => m.MapFrom((dto, model, destDto, context) =>
+                        m => m.MapFrom((dto, model, destMember, context) =>
                         {
                             // Source distributions inherit the save side from the Distribution map
                             // through Include, so only the load side is declared here.
-                            var modelOutputDirectory = dto.OutputDirectory;
-                            return ResolveDtoOutputDirectoryRootDirectory(sourceRootDirectoryMapper, modelOutputDirectory, context);
+                            return ResolveDtoOutputDirectoryRootDirectory(sourceRootDirectoryMapper, dto.OutputDirectory, context);
                         })
                     )
             ;
@@ -289,12 +285,11 @@ namespace NationalInstruments.PackageBuilder.Engine
             //
             CreateMap<IDistribution, DistributionDto>()
                 .ForMember(dto => dto.OutputDirectory, 
-                    m =>  m.MapFrom((model, dto, destDto, context) =>
+                    m =>  m.MapFrom((model, dto, destMember, context) =>
                     {
                         // Covers packages and source distributions through the Includes below, so
                         // their output directories are saved relative to the project.
-                        var modelOutputDirectory = model.OutputDirectory;
-                        return ResolveModelOutputDirectoryRootDirectory(sourceRootDirectoryMapper, modelOutputDirectory, context);
+                        return ResolveModelOutputDirectoryRootDirectory(sourceRootDirectoryMapper, model.OutputDirectory, context);
                     })
                 )
                 .Include<IPackage, PackageDto>()
@@ -305,7 +300,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             //
             CreateMap<IPackage, PackageDto>()
                 .ForMember(dto => dto.DisplayVersion,
-                    m => m.MapFrom((model, dto, destDto, context) => model.GetActualDisplayVersion())
+                    m => m.MapFrom((model, dto, destMember, context) => model.GetActualDisplayVersion())
                 )
                 .ReverseMap()
                 .ForMember(p => p.CustomExecutes, m => m.Ignore())
@@ -314,15 +309,14 @@ namespace NationalInstruments.PackageBuilder.Engine
                 .ForMember(p => p.PackageRelationships, m => m.Ignore())
                 .ForMember(p => p.IsUtility, m => m.Ignore())
                 .ForMember(p => p.Section,
-                    m => m.MapFrom((dto, model, destDto, context) => dto.Section ?? Package.DefaultSectionValue)
+                    m => m.MapFrom((dto, model, destMember, context) => dto.Section ?? Package.DefaultSectionValue)
                 )
                 .ForMember(model => model.OutputDirectory,
-                    m => m.MapFrom((dto, model, destDto, context) =>
+                    m => m.MapFrom((dto, model, destMember, context) =>
                     {
                         // Package output directories are restored the same way as source
                         // distributions, keeping saving and loading symmetric.
-                        var modelOutputDirectory = dto.OutputDirectory;
-                        return ResolveDtoOutputDirectoryRootDirectory(sourceRootDirectoryMapper, modelOutputDirectory, context);
+                        return ResolveDtoOutputDirectoryRootDirectory(sourceRootDirectoryMapper, dto.OutputDirectory, context);
                     })
                 )
             ;

@@ -81,9 +81,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             // depend on the mapper's order.
             foreach (var rootDirectory in _sourceRootDirectoryMapper.RootDirectories)
             {
-                var exclusionStringDirectory = exclusionString;
-
-                if (exclusionStringDirectory.PathStartsWith(rootDirectory.LogicalName))
+                if (exclusionString.PathStartsWith(rootDirectory.LogicalName))
                 {
                     return rootDirectory;
                 }
@@ -153,15 +151,15 @@ namespace NationalInstruments.PackageBuilder.Engine
         public void AddCompanyProductMatch(CompanyProduct companyProductToClude, bool exclude)
         {
             // Invalid company or product regexes are not caught here and propagate to the caller.
-            var navigatorMatch = new CompanyProductMatch(companyProductToClude);
+            var companyProductMatch = new CompanyProductMatch(companyProductToClude);
 
             if (exclude)
             {
-                _companyProductExclusions.Add(navigatorMatch);
+                _companyProductExclusions.Add(companyProductMatch);
             }
             else
             {
-                _companyProductInclusions.Add(navigatorMatch);
+                _companyProductInclusions.Add(companyProductMatch);
             }
         }
 
@@ -214,8 +212,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 return false;
             }
 
-            var excluded = Exclusions.Any(e => e.IsMatch(sourceItem, _fileSystemAccessor));
-            return excluded;
+            return Exclusions.Any(e => e.IsMatch(sourceItem, _fileSystemAccessor));
         }
 
         /// <summary>

@@ -60,11 +60,11 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// </summary>
         public Exception Exception { get; }
 
-        public FailedToInitializePlugin(string productName, IEnumerable<string> fileExtensions, IEnumerable<Tuple<string, string>> fileExtensionsThatCannotBeTopLevel, Exception exception)
+        public FailedToInitializePlugin(string productName, IEnumerable<string> fileExtensions, IEnumerable<Tuple<string, string>> fileExtensionsThatAreNotDiscoverable, Exception exception)
         {
             ProductName = productName;
             FileExtensions = fileExtensions;
-            FileExtensionsThatAreNotDiscoverable = fileExtensionsThatCannotBeTopLevel;
+            FileExtensionsThatAreNotDiscoverable = fileExtensionsThatAreNotDiscoverable;
             Exception = exception;
         }
 

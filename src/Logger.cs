@@ -398,9 +398,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
                     // Every file in the folder counts toward the limit, but only the engine's own
                     // log files, whose names start with "log-", are deleted.
-                    var userLogFiles = new List<string>(fileNames);
-
-                    foreach (string file in userLogFiles)
+                    foreach (string file in fileNames)
                     {
                         if (Path.GetFileName(file).StartsWith(UserLogFilePrefix, StringComparison.Ordinal))
                         {

@@ -70,10 +70,10 @@ namespace NationalInstruments.PackageBuilder.Engine
                 {
                     // Uses the string-to-relationship map, which throws ArgumentException for a
                     // string the relationship pattern does not match, ending the whole resolution.
-                    IPackageRelationship temp = _mapper.Map<IPackageRelationship>(relationship);
-                    temp.Relation = currentRelation;
-                    temp.Owner = package;
-                    yield return temp;
+                    IPackageRelationship packageRelationship = _mapper.Map<IPackageRelationship>(relationship);
+                    packageRelationship.Relation = currentRelation;
+                    packageRelationship.Owner = package;
+                    yield return packageRelationship;
                 }
             }
         }

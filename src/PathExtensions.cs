@@ -105,16 +105,14 @@ namespace NationalInstruments.PackageBuilder.Engine
         public static string GetRelativePathToTopDirectory(string path)
         {
             int start, end;
-            // The outputs are swapped on purpose: the separator index ends up in start, and the
-            // text after it is returned.
-            if (!FindTopDirectoryIndices(path, out end, out start))
+            if (!FindTopDirectoryIndices(path, out start, out end))
             {
                 throw new ArgumentException("Invalid path", nameof(path));
             }
 
-            // For example "C:\\a\\b" gives separator index 2, and the result is "a\\b".
-            start++; // Path after top directory separator
-            return path.Substring(start);
+            // For example "C:\\a\\b" gives separator index 4, and the result is "b".
+            end++; // Path after top directory separator
+            return path.Substring(end);
         }
 
         public static string GetAbsolutePathFor(this string baseDirectory, string path)
@@ -133,8 +131,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             {
                 return path;
             }
-            var absolutePath = NiLongPath.GetFullPath(NiLongPath.Combine(baseDirectory, path));
-            return absolutePath;
+            return NiLongPath.GetFullPath(NiLongPath.Combine(baseDirectory, path));
         }
 
         public static string ToRelativePathFormat(this string path)

@@ -494,7 +494,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             if (!isDevice && path.Substring(0, UncPrefixLength).Equals(@"\\", StringComparison.Ordinal))
             {
-                return 2;
+                return UncPrefixLength;
             }
 
             if (isDevice && path.Length >= UncExtendedPrefixLength)
@@ -589,8 +589,8 @@ namespace NationalInstruments.PackageBuilder.Engine
 
                 // The exact match is tried first; the invariant upper-case compare only runs when
                 // ignoreCase is set.
-                while (TrueEnough(a, aEnd) &&
-                       TrueEnough(b, bEnd) &&
+                while (NotAtEnd(a, aEnd) &&
+                       NotAtEnd(b, bEnd) &&
                        (*a == *b || (ignoreCase && char.ToUpperInvariant(*a) == char.ToUpperInvariant(*b))))
                 {
                     count++;
@@ -601,8 +601,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             return count;
 
-            // Functional paraphrase of (a < aeEnd && b < bEnd)
-            bool TrueEnough(char* startPtr, char* endPtr) => startPtr != endPtr;
+            bool NotAtEnd(char* current, char* end) => current != end;
         }
 
         /// <summary>
@@ -675,12 +674,12 @@ namespace NationalInstruments.PackageBuilder.Engine
             else if (deviceSyntax)
             {
                 // Device path (e.g. "\\?\.", "\\.\", "\\?\C:\")
-                i = 4;
+                i = DevicePrefixLength;
                 while (i < pathLength && !IsDirectorySeparator(path[i]))
                     i++;
 
                 // If we have "\\?\" exactly, add the '\' and expect the Normalizer to fail
-                if (i < pathLength && i > 4 && IsDirectorySeparator(path[i]))
+                if (i < pathLength && i > DevicePrefixLength && IsDirectorySeparator(path[i]))
                     i++;
             }
             else if (pathLength >= 2
@@ -704,7 +703,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <param name="path">Path to check.</param>
         /// <returns>True if path contains Device with UNC syntax ("\\?\UNC\", "\\.\UNC") pattern match.</returns>
         private static bool IsDeviceUNC(string path)
-            => path.Length >= 8
+            => path.Length >= UncExtendedPrefixLength
                && IsDevice(path)
                && IsDirectorySeparator(path[7])
                && path[4] == 'U' && path[5] == 'N' && path[6] == 'C';

@@ -97,8 +97,8 @@ namespace NationalInstruments.PackageBuilder.Engine
     {
       // CodeBase is a file URI, so the path is unescaped to turn sequences such as %20 back into
       // the characters of the real path.
-      var executingAssemblyPath = new Uri(Assembly.GetExecutingAssembly().CodeBase);
-      return NiLongPath.GetDirectoryName(Uri.UnescapeDataString(executingAssemblyPath.AbsolutePath));
+      var executingAssemblyUri = new Uri(Assembly.GetExecutingAssembly().CodeBase);
+      return NiLongPath.GetDirectoryName(Uri.UnescapeDataString(executingAssemblyUri.AbsolutePath));
     }
 
     private void Dispose(bool disposing)

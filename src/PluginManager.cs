@@ -694,7 +694,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 }
             }
 
-            GetPluginRootDirs();
+            AddPluginRootDirectories();
 
             // The flag is set even when some plugins failed, so initialization is never retried.
             _pluginsInitialized = true;
@@ -744,10 +744,9 @@ namespace NationalInstruments.PackageBuilder.Engine
             }
         }
 
-        private void GetPluginRootDirs()
+        private void AddPluginRootDirectories()
         {
-            var plugins = _pluginCompositionContainer.Plugins.ToArray();
-            foreach (var plugin in plugins)
+            foreach (var plugin in _pluginCompositionContainer.Plugins.ToArray())
             {
                 try
                 {

@@ -111,16 +111,16 @@ namespace NationalInstruments.PackageBuilder.Engine
         {
             // Lists only file items with ProcessDuringStaging off. Other item types are never
             // reported here.
-            var sourceItems = distributionGroup.Distributions
+            var unprocessedFileNames = distributionGroup.Distributions
                 .SelectMany(distribution => distribution.DistributionItems.OfType<IDistributionFileItem>(),
                     (distribution, fileItem) => new { distribution, fileItem })
                 .Where(c => !c.fileItem.ProcessDuringStaging)
                 .Select(c => c.fileItem.Name);
 
             // The query is deferred, so Any and CreateList each enumerate the distributions again.
-            if (sourceItems.Any())
+            if (unprocessedFileNames.Any())
             {
-                var ld = LogDetails.CreateList(sourceItems);
+                var ld = LogDetails.CreateList(unprocessedFileNames);
                 var count = ld.Roots.Count;
 
                 // The count comes from the log details' roots rather than from the query, so it

@@ -81,7 +81,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 .Select(disconnectedItem => (item: disconnectedItem, pathToOldItem: reconnectionData.OldItem.GetRelativePathTo(disconnectedItem.SourceItem)))
                 .ToArray();
 
-            var reconnecteds = new List<ReconnectionData>();
+            var reconnections = new List<ReconnectionData>();
             // A dependent that matches nothing, such as a folder, is searched in turn for
             // dependents, still compared relative to the same old and new items.
             var newDependentItems = new Queue<ISourceItem>(reconnectionData.NewItem.NonMissingDependencies);
@@ -115,13 +115,13 @@ namespace NationalInstruments.PackageBuilder.Engine
                     availableDistributionItems.Remove(distributionItem);
 
                     var reconnectedData = new ReconnectionData(oldDependentItem, newDependentItem, distributionItem);
-                    reconnecteds.Add(reconnectedData);
+                    reconnections.Add(reconnectedData);
                     // Recursion reattaches the reconnected item's own dependents, using it as the
                     // new old-to-new pair.
-                    reconnecteds.AddRange(ReconnectDependencies(reconnectedData, availableDistributionItems));
+                    reconnections.AddRange(ReconnectDependencies(reconnectedData, availableDistributionItems));
                 }
             }
-            return reconnecteds;
+            return reconnections;
         }
     }
 }

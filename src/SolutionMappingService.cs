@@ -97,8 +97,8 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             if (_cannotFindPackageDependencyMessages.Count > 0)
             {
-                var textBuilder = LogDetails.CreateList(_cannotFindPackageDependencyMessages, true);
-                _logger.LogMessage(MessageMetadata.CannotFindPackageDependency, Operation.None, Duration.Transient, null, null, textBuilder);
+                var logDetails = LogDetails.CreateList(_cannotFindPackageDependencyMessages, true);
+                _logger.LogMessage(MessageMetadata.CannotFindPackageDependency, Operation.None, Duration.Transient, null, null, logDetails);
             }
 
             return new DeserializationResult<ISolution>(solution, warnings);
@@ -140,13 +140,13 @@ namespace NationalInstruments.PackageBuilder.Engine
         private IEnumerable<ISourceItem> GetSourceItems(IEnumerable<SourceItemDto> sourceItemDtos, string solutionDirectory,
             List<string> warnings)
         {
-            var dtosWithFullPaths = new List<ISourceItem>();
+            var sourceItemsWithFullPaths = new List<ISourceItem>();
             foreach (var sourceItemDto in sourceItemDtos)
             {
                 var sourceItemWithFullPath = GetSourceItem(sourceItemDto, solutionDirectory, warnings);
-                dtosWithFullPaths.Add(sourceItemWithFullPath);
+                sourceItemsWithFullPaths.Add(sourceItemWithFullPath);
             }
-            return dtosWithFullPaths;
+            return sourceItemsWithFullPaths;
         }
 
         private ISourceItem GetSourceItem(SourceItemDto sourceItemDto, string solutionDirectory,

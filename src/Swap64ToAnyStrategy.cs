@@ -19,14 +19,12 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <inheritdoc />
         public override IEnumerable<ITargetRootDirectory> TargetsToAdd => Mapper.RootDirectories
             .OfType<IArchitectureSensitive>().Where(rootDirectory =>
-                !rootDirectory.IsVisibleOn64Bit && rootDirectory.IsVisibleOnAnyCpu)
-            .Cast<TargetRootDirectory>();
+                !rootDirectory.IsVisibleOn64Bit && rootDirectory.IsVisibleOnAnyCpu);
 
         /// <inheritdoc />
         public override IEnumerable<ITargetRootDirectory> TargetsToRemove => Mapper.RootDirectories
             .OfType<IArchitectureSensitive>().Where(rootDirectory =>
-                rootDirectory.IsVisibleOn64Bit && !rootDirectory.IsVisibleOnAnyCpu)
-            .Cast<TargetRootDirectory>();
+                rootDirectory.IsVisibleOn64Bit && !rootDirectory.IsVisibleOnAnyCpu);
 
         /// <inheritdoc />
         public override IEnumerable<RequiredTargetMove> RequiredMoves => Mapper.RootDirectories.OfType<ICanAdoptTargetChildren>()

@@ -31,10 +31,9 @@ namespace NationalInstruments.PackageBuilder.Engine
             {
                 // A 64-bit operating system maps to windows_x64 even when the current process is
                 // 32-bit.
-                var architecture = _environmentAccessor.Is64BitOperatingSystem
+                return _environmentAccessor.Is64BitOperatingSystem
                     ? PackageArchitecture.windows_x64
                     : PackageArchitecture.windows_all;
-                return architecture;
             }
         }
 
@@ -182,7 +181,7 @@ namespace NationalInstruments.PackageBuilder.Engine
 
             // This default is a separate instance from the [BootVolume] entry in the list, so the
             // two are equal in value but not in reference.
-            DefaultRootDirectory = new TargetRootDirectory("[BootVolume]", "BootVolume", NiLongPath.GetPathRoot(_environmentAccessor.GetFolderPath(Environment.SpecialFolder.Windows)), "C:\\");
+            DefaultRootDirectory = new TargetRootDirectory("[BootVolume]", "BootVolume", NiLongPath.GetPathRoot(_environmentAccessor.GetFolderPath(Environment.SpecialFolder.Windows)), PublicStrings.BootVolumeHintPath);
 
             // The 64-bit roots are created first because each 32-bit root below needs one as its
             // adoption source.
@@ -190,49 +189,49 @@ namespace NationalInstruments.PackageBuilder.Engine
                 "[Program Files (64-bit)]",
                 "ProgramFiles_64",
                 _environmentAccessor.GetFolderPath(Environment.SpecialFolder.ProgramFiles),
-                "C:\\Program Files");
+                PublicStrings.ProgramFiles64HintPath);
 
             Arch64TargetRootDirectory system64TargetRoot = new Arch64TargetRootDirectory(
                 "[System (64-bit)]",
                 "System_64",
                 _environmentAccessor.GetFolderPath(Environment.SpecialFolder.System),
-                "C:\\WINDOWS\\system32");
+                PublicStrings.System64HintPath);
 
             Arch64TargetRootDirectory niShared64TargetRoot = new Arch64TargetRootDirectory(
                 "[National Instruments Shared (64-bit)]",
                 "ni-paths-NISHAREDDIR64",
                 NiLongPath.Combine(GetNiDir64Bit(), "Shared"),
-                "C:\\Program Files\\National Instruments\\Shared");
+                PublicStrings.NationalInstrumentsShared64HintPath);
 
             var targetRootDirectories = new TargetRootDirectory[]
             {
-                new TargetRootDirectory("[BootVolume]", "BootVolume", NiLongPath.GetPathRoot(_environmentAccessor.GetFolderPath(Environment.SpecialFolder.Windows)), "C:\\"),
-                new TargetRootDirectory("[Desktop]", "Desktop", _environmentAccessor.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory), "C:\\Users\\Public\\Desktop"),
-                new TargetRootDirectory("[Documents]", "Documents", _environmentAccessor.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "C:\\Users\\Public\\Documents"),
-                new TargetRootDirectory("[Home]", "Home", _environmentAccessor.GetEnvironmentVariable("Public"), "C:\\Users\\Public\\"),
+                new TargetRootDirectory("[BootVolume]", "BootVolume", NiLongPath.GetPathRoot(_environmentAccessor.GetFolderPath(Environment.SpecialFolder.Windows)), PublicStrings.BootVolumeHintPath),
+                new TargetRootDirectory("[Desktop]", "Desktop", _environmentAccessor.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory), PublicStrings.DesktopHintPath),
+                new TargetRootDirectory("[Documents]", "Documents", _environmentAccessor.GetFolderPath(Environment.SpecialFolder.CommonDocuments), PublicStrings.DocumentsHintPath),
+                new TargetRootDirectory("[Home]", "Home", _environmentAccessor.GetEnvironmentVariable("Public"), PublicStrings.HomeHintPath),
                 new Arch32TargetRootDirectory(
                     "[Program Files (32-bit)]",
                     "ProgramFiles_32",
                     _environmentAccessor.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86),
-                    "C:\\Program Files (x86)",
+                    PublicStrings.ProgramFiles32HintPath,
                     programFiles64TargetRoot),
                 programFiles64TargetRoot,
-                new TargetRootDirectory("[Program Menu]", "ProgramMenu", NiLongPath.Combine(_environmentAccessor.GetFolderPath(Environment.SpecialFolder.CommonStartMenu), "Programs"), "C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\"),
-                new TargetRootDirectory("[ProgramData]", "ProgramData", _environmentAccessor.GetEnvironmentVariable("ProgramData"), "C:\\ProgramData"),
-                new TargetRootDirectory("[Startup]", "Startup", _environmentAccessor.GetFolderPath(Environment.SpecialFolder.CommonStartup), "C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Startup"),
+                new TargetRootDirectory("[Program Menu]", "ProgramMenu", NiLongPath.Combine(_environmentAccessor.GetFolderPath(Environment.SpecialFolder.CommonStartMenu), "Programs"), PublicStrings.ProgramMenuHintPath),
+                new TargetRootDirectory("[ProgramData]", "ProgramData", _environmentAccessor.GetEnvironmentVariable("ProgramData"), PublicStrings.ProgramDataHintPath),
+                new TargetRootDirectory("[Startup]", "Startup", _environmentAccessor.GetFolderPath(Environment.SpecialFolder.CommonStartup), PublicStrings.StartupHintPath),
                 new Arch32TargetRootDirectory(
                     "[System (32-bit)]",
                     "System_32",
                     _environmentAccessor.GetFolderPath(Environment.SpecialFolder.SystemX86),
-                    "C:\\WINDOWS\\SysWOW64",
+                    PublicStrings.System32HintPath,
                     system64TargetRoot),
                 system64TargetRoot,
-                new TargetRootDirectory("[Temp]", "NIPkgMgrTempUnique", _environmentAccessor.GetEnvironmentVariable("TEMP"), "C:\\Users\\<user>\\AppData\\Local\\Temp\\<Temporary Sub-directory per Package>"),
+                new TargetRootDirectory("[Temp]", "NIPkgMgrTempUnique", _environmentAccessor.GetEnvironmentVariable("TEMP"), PublicStrings.TempHintPath),
                 new Arch32TargetRootDirectory(
                     "[National Instruments Shared (32-bit)]",
                     "ni-paths-NISHAREDDIR",
                     NiLongPath.Combine(GetNiDir32Bit(), "Shared"),
-                    "C:\\Program Files (x86)\\National Instruments\\Shared",
+                    PublicStrings.NationalInstrumentsShared32HintPath,
                     niShared64TargetRoot),
                 niShared64TargetRoot
         };
