@@ -47,15 +47,15 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         /// </summary>
         public ConfigurationOption(IConfigurationOption o)
         {
-            // Only ConfigurationOption is supported here. Any other implementation makes e null
+            // Only ConfigurationOption is supported here. Any other implementation makes other null
             // and throws on the next line.
-            var e = o as ConfigurationOption;
-            Definition = e.Definition;
+            var other = o as ConfigurationOption;
+            Definition = other.Definition;
             // The copy gets its own value, but it shares the definition, the default snapshot and
             // the predicate with the original.
-            Value = e.Value.Clone();
-            DefaultValue = e.DefaultValue;
-            AppliesToObject = e.AppliesToObject;
+            Value = other.Value.Clone();
+            DefaultValue = other.DefaultValue;
+            AppliesToObject = other.AppliesToObject;
         }
     }
 }

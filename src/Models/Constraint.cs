@@ -11,7 +11,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         /// <summary>
         /// NotSet means any version satisfies the relationship.
         /// </summary>
-        [Display(Name = "Any Version", Description = "Any Version")]
+        [Display(Name = PublicStrings.AnyVersion, Description = PublicStrings.AnyVersion)]
         NotSet,
 
         [Display(Name = ">", Description = "Strictly Later")]

@@ -41,11 +41,11 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         {
             // ConvertRoot splits the root path into an installer root and a remaining path; that
             // remainder prefixes the exe name.
-            var (exeNameRoot, exeName) = InstructionsFile.ConvertRoot(obnenoCustomExecute.Root.NiPathName);
+            var (exeNameRoot, remainingPath) = InstructionsFile.ConvertRoot(obnenoCustomExecute.Root.NiPathName);
 
             // Combine with '\' here because this issue is specific to this use case and doesn't apply to the other root
             // types.
-            var rootRelativeExeName = NiLongPath.Combine(exeName, obnenoCustomExecute.ExeName);
+            var rootRelativeExeName = NiLongPath.Combine(remainingPath, obnenoCustomExecute.ExeName);
 
             return (exeNameRoot, rootRelativeExeName);
         }

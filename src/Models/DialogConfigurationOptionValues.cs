@@ -45,9 +45,9 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         {
             // The incoming list is cast before Clear, so a wrong type fails without emptying
             // Values. Passing Values itself would clear it and add nothing.
-            var ccValues = (IList<IConfigurationOptionValue>)values;
+            var newValues = (IList<IConfigurationOptionValue>)values;
             Values.Clear();
-            Values.AddRange(ccValues);
+            Values.AddRange(newValues);
         }
 
         /// <inheritdoc />

@@ -60,12 +60,12 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
             {
                 var trimmedValue = value?.Trim();
 
-                var solutionDirectory = Solution?.SaveLocation;
-                if (!string.IsNullOrEmpty(solutionDirectory))
+                var solutionFile = Solution?.SaveLocation;
+                if (!string.IsNullOrEmpty(solutionFile))
                 {
                     // The output directory is stored relative to the solution's folder when
                     // possible. With no saved solution, the trimmed value is kept as given.
-                    trimmedValue = NiLongPath.GetDirectoryName(solutionDirectory).TryGetRelativePath(trimmedValue);
+                    trimmedValue = NiLongPath.GetDirectoryName(solutionFile).TryGetRelativePath(trimmedValue);
                 }
 
                 SetProperty(ref _outputDirectory, trimmedValue);
@@ -254,11 +254,11 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
                 return null;
             }
 
-            var conflictingName =
+            var nameInUse =
                 Solution.Distributions.Any(x => StringExtensions.OrdinalEquals(x.Name, newName, true)
                                             && !ReferenceEquals(x, this));
 
-            return conflictingName ? "This name is already in use." : null;
+            return nameInUse ? PublicStrings.ValidationErrorDuplicateNameProperty : null;
         }
     }
 }

@@ -174,11 +174,11 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 
             // With no owner, this passes null, and the result depends on how Validators treats it.
             // Existing full destination paths are compared against the new full path.
-            var existingItemNames = OwnerDistribution?.DistributionItems?
+            var existingDestinationPaths = OwnerDistribution?.DistributionItems?
                 .Except(new DistributionItem[] { this })
                 .Select(distributionItem => distributionItem.DestinationRelativePath);
 
-            return Validators.ValidateUniqueName(destinationPathContainingNewName, existingItemNames);
+            return Validators.ValidateUniqueName(destinationPathContainingNewName, existingDestinationPaths);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 		private readonly IEqualityComparer<IProduct> _productComparer;
 		private readonly ISolution _solution;
 		private string _name;
-		private string _uri;
+		private string _outputDirectory;
 		private readonly ObservableCollection<IProduct> _products = new ObservableCollection<IProduct>();
 
 		public sealed override string Name
@@ -24,18 +24,18 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 
 		public string OutputDirectory
 		{
-			get => _uri;
+			get => _outputDirectory;
 			set
 			{
 				// With a saved solution the path is stored relative to the solution's directory
 				// where possible.
-				var uri = value?.Trim();
+				var outputDirectory = value?.Trim();
 				var solutionFile = _solution?.SaveLocation;
 				if (!string.IsNullOrEmpty(solutionFile))
 				{
-					uri = NiLongPath.GetDirectoryName(solutionFile).TryGetRelativePath(uri);
+					outputDirectory = NiLongPath.GetDirectoryName(solutionFile).TryGetRelativePath(outputDirectory);
 				}
-				SetProperty(ref _uri, uri);
+				SetProperty(ref _outputDirectory, outputDirectory);
 			}
 		}
 		

@@ -29,18 +29,18 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 		private string _source;
 		private bool _userVisible;
 		private readonly ITargetRootDirectoryMapper _targetRootDirectoryMapper;
-		private string _version = "1.0.0.0";
+		private string _version = PublicStrings.PackageDefaultVersion;
 		/// <summary>
 		/// Package names drop the invalid file-name characters plus the space; the set is built
 		/// once per instance on first use.
 		/// </summary>
 		private readonly Lazy<HashSet<char>> _invalidPackageNameCharacters =
 			new Lazy<HashSet<char>>(() => new HashSet<char>(Validators.InvalidFileNameCharacters.Union(new[] {' '})));
-		private string _maintainerEmail = "email@mycompany.com";
+		private string _maintainerEmail = PublicStrings.PackageDefaultMaintainerEmail;
 		private string _maintainerName = "MyCompany";
-		private string _companyName = "MyCompany";
-		private string _productName = "MyProduct";
-		private string _architecture = "windows_all";
+		private string _companyName = PublicStrings.PackageDefaultCompanyName;
+		private string _productName = PublicStrings.PackageDefaultProductName;
+		private string _architecture = PackageArchitectureValue.All;
 		private string _section = DefaultSectionValue;
 		private readonly ObservableCollection<IPackageRelationship> _packageRelationships = new ObservableCollection<IPackageRelationship>();
 
@@ -48,7 +48,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 		public string FileName => PackageName + "_" + Version + "_" + Architecture + ".nipkg";
 		public IEnumerable<string> Messages { get; set; } = new List<string>();
 		
-		public bool IsUtility => this.HasSection("Utilities");
+		public bool IsUtility => this.HasSection(PackageSectionValue.Utilities);
 		public IBuildStatus BuildStatus { get; set; }
 
 		public AutoIncrementVersionNumber AutoIncrementVersion { get; set; } = AutoIncrementVersionNumber.Build;
@@ -78,7 +78,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 			{
 				// Only the move from windows_x64 to windows_all remaps custom executes, and it
 				// runs before the field changes so Architecture still holds the old value.
-				if (Architecture == "windows_x64" && value == "windows_all")
+				if (Architecture == PackageArchitectureValue.X64 && value == PackageArchitectureValue.All)
 				{
 					UpdateCustomExecutesToAnyBit();
 				}
@@ -254,7 +254,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 			}
 		}
 
-		public static readonly string DefaultSectionValue = "Application Software";
+		public static readonly string DefaultSectionValue = PackageSectionValue.ApplicationSoftware;
 
 		public void IncrementVersion()
 		{

@@ -20,11 +20,9 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
             var solutionDirectoryPath = NiLongPath.GetDirectoryName(solutionProvider.Solution.SaveLocation);
             // An empty absolute path also skips mapping, so RelativePath equals AbsolutePath in
             // both fallback cases.
-            var relativePath = string.IsNullOrEmpty(solutionDirectoryPath) || string.IsNullOrEmpty(absolutePath)
+            RelativePath = string.IsNullOrEmpty(solutionDirectoryPath) || string.IsNullOrEmpty(absolutePath)
                 ? absolutePath
                 : sourceRootDirectoryMapper.GetRelativeSourceRootPath(solutionDirectoryPath, absolutePath);
-
-            RelativePath = relativePath;
             AbsolutePath = absolutePath;
         }
 

@@ -177,14 +177,13 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
                 // Only logged; an unsupported file is still added as an input item.
                 if (!_pluginManager.IsFileSupportedByNonFailedPlugin(path))
                 {
-                    _logger.Internal("No support found for: '{0}'"
+                    _logger.Internal(PublicStrings.NoPluginFound
                         .FormatUserText(path));
                 }
 
                 if (AnyInputSourceItems(path))
                 {
-                    var item = FirstInputSourceItem(path);
-                    newInputItems.Add(item);
+                    newInputItems.Add(FirstInputSourceItem(path));
                 }
                 else
                 {
@@ -343,20 +342,18 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
             if (_pluginManager.IsFileSupportedByAnyPlugin(path) &&
                 !_pluginManager.IsFileDiscoverable(path, out var reason))
             {
-                var message = "Cannot add '{0}' as a top-level input item."
+                var message = PublicStrings.CannotAddTopLevelInputItem
                     .FormatUserText(path);
 
-                var exceptionMessage = string.IsNullOrEmpty(reason) ?
+                throw new DiscoveryException(string.IsNullOrEmpty(reason) ?
                     message :
-                    $"{message}\n\n{reason}";
-
-                throw new DiscoveryException(exceptionMessage);
+                    $"{message}\n\n{reason}");
             }
         }
 
         private ISourceItem CreateDiscoverableItem(string path)
         {
-            _logger.Info($"Added input file: {path}");
+            _logger.Info(PublicStrings.AddedInputFile + path);
             // Reuses an existing item in the shared set for the path when there is one, so one
             // file is never held twice.
             return _sourceItemCreator.GetOrCreateItemReference(path, false);
@@ -479,8 +476,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         private ISourceItem InsertInputSourceItem(ISourceItem item, int? index)
         {
             // A null index appends; a given index must be within 0..Count.
-            var i = index ?? InputSourceItems.Count;
-            InputSourceItems.Insert(i, item);
+            InputSourceItems.Insert(index ?? InputSourceItems.Count, item);
             return item;
         }
 
@@ -502,8 +498,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 
         private ISourceItem LogExistingDirectory(string path)
         {
-            var message = "Cannot add directory. The directory is already in use: " + path;
-            _logger.Info(message);
+            _logger.Info(PublicStrings.CannotAddDuplicateDirectories + path);
             return null;
         }
     }

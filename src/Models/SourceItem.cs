@@ -154,8 +154,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 
         public virtual IEnumerable<ReconnectionData> ReconnectDependencies(ISourceItem oldItem, IEnumerable<IDistributionItem> disconnectedItems)
         {
-            var reconnector = _reconnectorFactory(oldItem);
-            return reconnector.ReconnectDependencies(disconnectedItems);
+            return _reconnectorFactory(oldItem).ReconnectDependencies(disconnectedItems);
         }
 
         public void AddDependentItem(SourceItem item)
@@ -169,8 +168,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         {
             // Non-SourceItem implementations become null here and AddDependentItem then throws on
             // the null.
-            var sourceItem = item as SourceItem;
-            AddDependentItem(sourceItem);
+            AddDependentItem(item as SourceItem);
         }
 
         public void RemoveDependentItem(SourceItem item)
@@ -181,8 +179,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
 
         void ISourceItem.RemoveDependentItem(ISourceItem itemToRemove)
         {
-            var item = itemToRemove as SourceItem;
-            RemoveDependentItem(item);
+            RemoveDependentItem(itemToRemove as SourceItem);
         }
 
         public void ClearDependentItems()
@@ -191,8 +188,7 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
             // loop.
             foreach (var dependentItem in _dependentItems.ToArray())
             {
-                var item = dependentItem as SourceItem;
-                RemoveDependentItem(item);
+                RemoveDependentItem(dependentItem as SourceItem);
             }
         }
 

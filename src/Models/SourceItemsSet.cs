@@ -227,11 +227,11 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
         /// The parent is recorded as the item whose DependentItems produced the pair. A missing
         /// dependent is dropped along with everything reachable only through it.
         /// </summary>
-        private static IEnumerable<SourceItemReferencePair> GetDependentReferences(SourceItemReferencePair rootItem)
+        private static IEnumerable<SourceItemReferencePair> GetDependentReferences(SourceItemReferencePair pair)
         {
-            return rootItem.Current.DependentItems
+            return pair.Current.DependentItems
                .Where(dependentItem => !dependentItem.IsMissing)
-               .Select(item => new SourceItemReferencePair(rootItem.Current, item));
+               .Select(item => new SourceItemReferencePair(pair.Current, item));
         }
 
         #endregion Static Methods
@@ -243,11 +243,11 @@ namespace NationalInstruments.PackageBuilder.Engine.Models
             // dictionary invalidates the enumerator.
             foreach (var sourceItemReference in _sourceItems.ToArray())
             {
-                var newPair = sourceItemReference.Value;
+                var reference = sourceItemReference.Value;
                 // The value is a struct copy; it has no effect until it is stored back on the next
                 // line.
-                newPair.ReferenceCount = 0;
-                _sourceItems[sourceItemReference.Key] = newPair;
+                reference.ReferenceCount = 0;
+                _sourceItems[sourceItemReference.Key] = reference;
             }
         }
 

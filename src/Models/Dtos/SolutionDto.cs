@@ -2,7 +2,6 @@ using NationalInstruments.PackageBuilder.Engine.Models;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
 using System.Linq;
-using System;
 
 namespace NationalInstruments.PackageBuilder.Engine.Models.Dtos
 {
@@ -107,9 +106,8 @@ namespace NationalInstruments.PackageBuilder.Engine.Models.Dtos
         {
             // Null relationships or packages count as leaves, so a Package left unset after
             // loading does not throw.
-            Func<PackageRelationshipDto, IEnumerable<PackageRelationshipDto>> childSelector =
-                x => x?.Package?.PackageRelationships ?? Enumerable.Empty<PackageRelationshipDto>();
-            return EnumerableExtensions.GetTreeHeight(p.PackageRelationships, childSelector);
+            return EnumerableExtensions.GetTreeHeight(p.PackageRelationships,
+                x => x?.Package?.PackageRelationships ?? Enumerable.Empty<PackageRelationshipDto>());
         }
     }
 }
