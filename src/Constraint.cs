@@ -6,7 +6,7 @@ namespace NationalInstruments.PackageBuilder.Engine {
 		/// NotSet is 0, so the default value means any version. Each Name is the operator symbol
 		/// shown to the user.
 		/// </summary>
-		[Display(Name = @"Any Version", Description = "Any Version")]
+		[Display(Name = PublicStrings.AnyVersion, Description = PublicStrings.AnyVersion)]
 		NotSet,
 		[Display(Name = @">", Description = "Strictly Later")]
 		StrictlyLater,

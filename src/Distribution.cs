@@ -181,7 +181,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             if (Solution.Distributions.All(x => (!x.Name.EqualsIgnoreCase(newName)) || x == this))
                 return null;
 
-            return "This name is already in use.";
+            return PublicStrings.ValidationErrorDuplicateNameProperty;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace NationalInstruments.PackageBuilder.Engine
     {
         private string packageName;
         private readonly ITargetRootDirectoryMapper targetRootDirectoryMapper;
-        private string version = "1.0.0.0";
+        private string version = PublicStrings.PackageDefaultVersion;
 
         /// <summary>
         /// Built on first use and reused by every ComputedPackageName read.
@@ -29,19 +29,19 @@ namespace NationalInstruments.PackageBuilder.Engine
         private string licenseFile;
         private string releaseNotes;
         private string maintainer;
-        private string maintainerEmail = "email@mycompany.com";
+        private string maintainerEmail = PublicStrings.PackageDefaultMaintainerEmail;
         private string maintainerName = "MyCompany";
-        private string companyName = "MyCompany";
-        private string productName = "MyProduct";
+        private string companyName = PublicStrings.PackageDefaultCompanyName;
+        private string productName = PublicStrings.PackageDefaultProductName;
         private string homepage;
         private string synopsis;
         private string description;
-        private string architecture = "windows_all";
+        private string architecture = PackageArchitectureValue.ALL;
         private bool runtime;
         private bool legacyProduct;
         private bool storeProduct;
         private bool requiresImmediateReboot;
-        private string section = "Application Software";
+        private string section = PackageSectionValue.APPLICATION_SOFTWARE;
         private string tags;
         private readonly ObservableCollection<IPackageRelationship> packageRelationships =
             new ObservableCollection<IPackageRelationship>();
@@ -89,7 +89,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <summary>
         /// Matches "Utilities" in any case.
         /// </summary>
-        public bool IsUtility => Section.EqualsIgnoreCase("Utilities");
+        public bool IsUtility => Section.EqualsIgnoreCase(PackageSectionValue.UTILITIES);
 
         public IBuildStatus BuildStatus { get; set; }
 
@@ -119,7 +119,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 // Compares the old value before SetProperty stores the new one. Only the
                 // windows_x64 to windows_all change remaps custom execute roots; other changes
                 // leave them as they are.
-                if (Architecture == "windows_x64" && value == "windows_all")
+                if (Architecture == PackageArchitectureValue.X64 && value == PackageArchitectureValue.ALL)
                 {
                     UpdateCustomExecutesToAnyBit();
                 }
@@ -462,10 +462,10 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// </summary>
         private string ValidateUniquePackageName(string newName)
         {
-            IEnumerable<string> uniquePackageNames =
+            IEnumerable<string> otherPackageNames =
                                 Solution?.Distributions?.OfType<IPackage>().Except(new[] { this }).Select(x => x.PackageName);
 
-            return Validators.ValidateUniqueName(newName, uniquePackageNames);
+            return Validators.ValidateUniqueName(newName, otherPackageNames);
         }
     }
 }

@@ -7,10 +7,10 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// </summary>
     public enum PackageArchitecture
     {
-        [Display(Name = "Windows 32-bit and 64-bit")]
+        [Display(Name = PublicStrings.ArchitectureAny)]
         windows_all,
 
-        [Display(Name = "Windows 64-bit only")]
+        [Display(Name = PublicStrings.ArchitectureX64)]
         windows_x64
     }
 

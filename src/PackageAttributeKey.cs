@@ -53,7 +53,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// <summary>
         /// States whether this package is visible or not within the PM GUI.
         /// </summary>
-        public const string VISIBILE_FOR_DEPLOYMENT = "VisibleForDeployment";
+        public const string VISIBLE_FOR_DEPLOYMENT = "VisibleForDeployment";
 
         /// <summary>
         /// The display name of the package in the PM GUI.

@@ -290,7 +290,7 @@ namespace NationalInstruments.PackageBuilder.Engine
             {
                 if (!pluginService.IsFileDiscoverable(path, out var error))
                 {
-                    var message = $"Cannot add '{path}' as a top-level input item.";
+                    var message = PublicStrings.CannotAddTopLevelInputItem.FormatUserText(path);
                     string exMessage = null;
 
                     if (!string.IsNullOrEmpty(error))
@@ -317,7 +317,7 @@ namespace NationalInstruments.PackageBuilder.Engine
                 return sourceItemCreator.GetOrCreateItemReference(path);
             }
 
-            return GetSourceItemsWithNoPlugin(path);
+            return GetSourceItemWithNoPlugin(path);
         }
 
         /// <summary>
@@ -347,10 +347,10 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// The recurring catch all method for the 'else' case of creating distribution items where 
         /// there is no matching plugin for the source item.
         /// </summary>
-        private ISourceItem GetSourceItemsWithNoPlugin(string path)
+        private ISourceItem GetSourceItemWithNoPlugin(string path)
         {
             var sourceItem = sourceItemCreator.GetOrCreateItemReference(path);
-            logger.Internal($"Added input file: {sourceItem.Name}");
+            logger.Internal(PublicStrings.AddedInputFile + sourceItem.Name);
             return sourceItem;
         }
 
@@ -563,10 +563,10 @@ namespace NationalInstruments.PackageBuilder.Engine
                     // For each removed distribution: lower the inclusion counts of its source
                     // items, drop its product from each feed that lists it (packages only), and
                     // take it out of its group.
-                    foreach (IDistribution deletedItem in e.OldItems)
+                    foreach (IDistribution deletedDistribution in e.OldItems)
                     {
                         // Decrement the inclusion count for recalculation.
-                        foreach (var distributionItem in deletedItem.DistributionItems)
+                        foreach (var distributionItem in deletedDistribution.DistributionItems)
                         {
                             // Removes of deleted distribution can be encountered twice for the same source item,
                             // causing null reference exceptions when the count is decremented a second time.
@@ -574,22 +574,22 @@ namespace NationalInstruments.PackageBuilder.Engine
                         }
 
                         // When deleting package, remove it from the selected feed as well
-                        if (deletedItem is IPackage)
+                        if (deletedDistribution is IPackage)
                         {
                             // ToList needed to allow for modification of the feed list during the loop
-                            foreach(var feed in ((IPackage)deletedItem).Feeds.ToList())
+                            foreach(var feed in ((IPackage)deletedDistribution).Feeds.ToList())
                             {
                                 // Get the product for the package
-                                var package = feed.Products.OfType<IPackageProduct>().FirstOrDefault(p => p.Package.Equals(deletedItem));
-                                if(package != null)
+                                var packageProduct = feed.Products.OfType<IPackageProduct>().FirstOrDefault(p => p.Package.Equals(deletedDistribution));
+                                if(packageProduct != null)
                                 {
-                                    feed.RemoveProduct(package);
+                                    feed.RemoveProduct(packageProduct);
                                 }
                             }
                         }
                     
-                        var distributionGroup = GetDistributionGroup(deletedItem);
-                        distributionGroup.Distributions.Remove(deletedItem);
+                        var distributionGroup = GetDistributionGroup(deletedDistribution);
+                        distributionGroup.Distributions.Remove(deletedDistribution);
                         // Outside TestStand mode a group left empty goes with its distribution;
                         // a group that still holds others, such as one shared while the mode was
                         // on, stays.
@@ -652,7 +652,7 @@ namespace NationalInstruments.PackageBuilder.Engine
         /// </summary>
         private ISourceItem LogExistingDirectory(string path)
         {
-            var errorMessage = "Cannot add directory. The directory is already in use: " + path;
+            var errorMessage = PublicStrings.CannotAddDuplicateDirectories + path;
             logger.Info(errorMessage);
             return null;
         }

@@ -7,10 +7,10 @@ namespace NationalInstruments.PackageBuilder.Engine
     /// </summary>
     public enum VersionType
     {
-        [Display(Name = "Auto-update", Description = "The version will update to match the last built version")]
+        [Display(Name = PublicStrings.VersionAutoUpdate, Description = PublicStrings.VersionAutoUpdateDescription)]
         AutoUpdate,
 
-        [Display(Name = "Custom", Description = "Specify a specific version")]
+        [Display(Name = PublicStrings.VersionCustom, Description = PublicStrings.VersionCustomDescription)]
         Custom
     }
 }
